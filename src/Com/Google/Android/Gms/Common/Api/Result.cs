@@ -1,0 +1,11 @@
+/*
+ * A result exposes a Status; a callback receives one result of its type.
+ */
+namespace Com.Google.Android.Gms.Common.Api {
+    public interface Result {
+        Status getStatus();
+    }
+    public interface ResultCallback<R> where R : Result {
+        void onResult(R arg_Result_1);
+    }
+}

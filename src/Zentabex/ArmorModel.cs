@@ -1,0 +1,31 @@
+using System;
+using UnityEngine;
+
+namespace Zentabex
+{
+	[Serializable]
+	public class ArmorModel : ItemModel
+	{
+		public ArmorModel ()
+		{
+		}
+
+		public ArmorModel (
+			ItemType itemType,
+			ItemQuality itemQuality,
+			int order,
+			string itemId,
+			string itemName,
+			string itemDesc,
+			string itemImage,
+			int durability,
+			int quantity,
+			int value,
+			int minDifficulty,
+			int maxDifficulty,
+			int price,
+			int maxLevel) : base (itemType, itemQuality, order, itemId, itemName, itemDesc, itemImage, quantity, value, minDifficulty, maxDifficulty, price, maxLevel)
+		{
+		}
+	}
+}

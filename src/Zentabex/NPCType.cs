@@ -1,0 +1,14 @@
+/*
+ * NPC kinds, numbered implicitly from 0 to 2.
+ */
+using UnityEngine;
+
+namespace Zentabex
+{
+	public enum NPCType
+	{
+		BlackSmith,
+		Talker,
+		Elderman,
+	}
+}

@@ -1,0 +1,30 @@
+using System;
+using UnityEngine;
+
+namespace Zentabex
+{
+	[Serializable]
+	public class ShieldModel : ItemModel
+	{
+		public ShieldModel ()
+		{
+		}
+
+		public ShieldModel (
+			ItemType itemType,
+			ItemQuality itemQuality,
+			int order,
+			string itemId,
+			string itemName,
+			string itemDesc,
+			string itemImage,
+			int quantity,
+			int value,
+			int minDifficulty,
+			int maxDifficulty,
+			int price,
+			int maxLevel) : base (itemType, itemQuality, order, itemId, itemName, itemDesc, itemImage, quantity, value, minDifficulty, maxDifficulty, price, maxLevel)
+		{
+		}
+	}
+}

@@ -1,0 +1,17 @@
+/*
+ * Trap kinds numbered 0 to 5: floors first, then launchers, then machines.
+ */
+using UnityEngine;
+
+namespace Zentabex
+{
+	public enum TrapType
+	{
+		ThornFloor,
+		FireFloor,
+		ArrowLauncher,
+		FireLauncher,
+		ChopMachine,
+		ForkMachine,
+	}
+}
