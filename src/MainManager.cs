@@ -61,6 +61,7 @@ public class MainManager : MonoBehaviour
             ScoreManager.Instance.SetBestScore(0);
         }
         mum.UpdateCoinUI(ScoreManager.Instance.GetCoinBalance());
+        SetStartStageNumberFromPlayerPref();
     }
     private void SetStartStageNumberFromPlayerPref()
     {

@@ -55,7 +55,7 @@ public class ObjectManager : MonoBehaviour
         SpawnObject(sod.mapNode, sod.objectType, op, sod.integerValue1, sod.integerValue2, sod.boolValue);
     }
 
-    public void SpawnObject(MapNode grid, MapObjectType objectType, ObjectProperty op, int durability, int quantity, bool active)
+    public void SpawnObject(MapNode grid, MapObjectType objectType, ObjectProperty op, int durability = -1, int quantity = 1, bool active = false)
     {
         if(op.objectId == null || op.objectId.Equals(string.Empty))
         {

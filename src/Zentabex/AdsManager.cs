@@ -29,6 +29,10 @@ public class AdsManager : MonoBehaviour {
 		
 	}
 	
+	public bool IsAdvertisementReady(string placement) {
+		return Advertisement.IsReady(placement);
+	}
+	
 	public void ShowAd(ShowOptions showOptions, string zone = "rewardedVideo") {
 		StartCoroutine (IEShowAd (showOptions, zone));
 	}

@@ -472,7 +472,7 @@ namespace Zentabex
 
                 if (0 <= node.x && node.x < map.width && 0 <= node.y && node.y < map.height)
                 {
-                    if(pm.mm.map.objects[node.x, node.y] == (int)MapObjectType.wall)
+                    if(pm.mm.map.objects[node.x, node.y] == (int)MapObjectType.nonstandable)
                     {
                         return false;
                     }
@@ -591,17 +591,17 @@ namespace Zentabex
             int minTerrainType;
             if (data.isFloating == false)
             {
-                minTerrainType = (int)MapTileType.water1;
+                minTerrainType = (int)TileType.land;
             }
             else
             {
-                minTerrainType = (int)MapTileType.lava2;
+                minTerrainType = (int)TileType.wall;
             }
 
             if (terrainType < minTerrainType)
             {
                 if (map.objects[path[0].x, path[0].y] == (int)MapObjectType.empty // 이동하려는 맵오브젝트가 길이라면
-                    || map.objects[path[0].x, path[0].y] == (int)MapObjectType.prewalkfloor
+                    || map.objects[path[0].x, path[0].y] == (int)MapObjectType.standable
                     || map.objects[path[0].x, path[0].y] == (int)MapObjectType.item
                     )
                 {
@@ -642,10 +642,10 @@ namespace Zentabex
                         escapeMapNode = new MapNode(directionMapNode.x + j, directionMapNode.y + i);
 
                         if (0 < escapeMapNode.x && escapeMapNode.x < map.width && 0 < escapeMapNode.y && escapeMapNode.y < map.height
-                            && map.terrain[nextX, nextY] < (int)MapTileType.water1)
+                            && map.terrain[nextX, nextY] < (int)TileType.land)
                         {
                             if (map.objects[nextX, nextY] == (int)MapObjectType.empty
-                                || map.objects[nextX, nextY] == (int)MapObjectType.prewalkfloor)
+                                || map.objects[nextX, nextY] == (int)MapObjectType.standable)
                             {
                                 return escapeMapNode;
                             }
@@ -689,10 +689,10 @@ namespace Zentabex
                         nextRandomMapNode = new MapNode(randomMapNode.x + j, randomMapNode.y + i);
 
                         if (0 < nextRandomMapNode.x && nextRandomMapNode.x < map.width && 0 < nextRandomMapNode.y && nextRandomMapNode.y < map.height
-                            && map.terrain[nextX, nextY] < (int)MapTileType.water1)
+                            && map.terrain[nextX, nextY] < (int)TileType.land)
                         {
                             if (map.objects[nextX, nextY] == (int)MapObjectType.empty
-                                || map.objects[nextX, nextY] == (int)MapObjectType.prewalkfloor)
+                                || map.objects[nextX, nextY] == (int)MapObjectType.standable)
                             {
                                 return nextRandomMapNode;
                             }
@@ -747,11 +747,11 @@ namespace Zentabex
                 {
                     newAttackGrid.Add(n);
 
-                    if (map.objects[n.x, n.y] == (int)MapObjectType.wall)
+                    if (map.objects[n.x, n.y] == (int)MapObjectType.nonstandable)
                     {
                         break;
                     }
-                    else if (map.objects[n.x, n.y] == (int)MapObjectType.block)
+                    else if (map.objects[n.x, n.y] == (int)MapObjectType.nonstandable)
                     {
                         break;
                     }
@@ -881,10 +881,10 @@ namespace Zentabex
             {
                 if (!_isFloating)
                 {
-                    if (pm.mm.map.terrain[node.x, node.y] < (int)MapTileType.water1)
+                    if (pm.mm.map.terrain[node.x, node.y] < (int)TileType.land)
                     {
                         if (pm.mm.map.objects[node.x, node.y] == (int)MapObjectType.empty
-                            || pm.mm.map.objects[node.x, node.y] == (int)MapObjectType.prewalkfloor
+                            || pm.mm.map.objects[node.x, node.y] == (int)MapObjectType.standable
                             || pm.mm.map.objects[node.x, node.y] == (int)MapObjectType.item)
                         {
                             return node;
@@ -901,10 +901,10 @@ namespace Zentabex
                 }
                 else
                 {
-                    if (pm.mm.map.terrain[node.x, node.y] < (int)MapTileType.lava2)
+                    if (pm.mm.map.terrain[node.x, node.y] < (int)TileType.wall)
                     {
                         if (pm.mm.map.objects[node.x, node.y] == (int)MapObjectType.empty
-                            || pm.mm.map.objects[node.x, node.y] == (int)MapObjectType.prewalkfloor
+                            || pm.mm.map.objects[node.x, node.y] == (int)MapObjectType.standable
                             || pm.mm.map.objects[node.x, node.y] == (int)MapObjectType.item)
                         {
                             return node;
@@ -1033,6 +1033,8 @@ namespace Zentabex
                 pm.om.SpawnObject(mapNode, MapObjectType.item, op);
             }
 
+            pm.mm.map.SetObjectData(mapNode, MapObjectType.empty);
+            pm.mm.map.UpdateGridValues(mapNode);
             Enemy enemyScript = this.gameObject.GetComponent<Enemy>();
             pm.em.spawnedEnemyList.Remove(enemyScript);
 

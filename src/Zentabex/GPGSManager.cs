@@ -60,16 +60,13 @@ namespace Zentabex
 
         public void LoginGPGS()
         {
-            // Skips authentication when a user is already signed in; the callback leaves bLogin
-            // unchanged.
+            // Skips authentication when a user is already signed in; the callback hands the
+            // result to LoginCallBackGPGS.
             if (!Social.localUser.authenticated)
             {
                 Social.localUser.Authenticate((bool success) =>
                 {
-                    if (success)
-                    {
-                        // Login success
-                    }
+                    LoginCallBackGPGS(success);
                 });
             }
         }
@@ -112,12 +109,14 @@ namespace Zentabex
 
         public void ShowLeaderBoard()
         {
+            Social.ShowLeaderboardUI();
         }
         #endregion
 
         #region ACHIEVEMENT
         public void ShowAchievement()
         {
+            Social.ShowAchievementsUI();
         }
 
         public void Achievement(string achievementId, float progress)

@@ -387,7 +387,7 @@ public class MainUIManager : MonoBehaviour {
 	
 	public void UpdateControlBackButton() {
 		ControlType controlType = GameManager.Instance.GetControlTypeFromPref();
-		if(controlType == ControlType.swipe1) {
+		if(controlType == ControlType.swipe) {
 			controlLabel.GetComponent<LanguageComponent>().key = ("ui_control_swipe1");
 			controlLabel.GetComponent<LanguageComponent>().UpdateText();
 			controlIcon.sprite = controlSwipeImage;

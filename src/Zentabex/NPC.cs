@@ -106,7 +106,7 @@ namespace Zentabex
 
 		public void Interaction ()
 		{
-			if (npcType == NPCType.Trader) {
+			if (npcType == NPCType.BlackSmith) {
 				bool hasEquipment = false;
 				float repairDurablity = 0;
 

@@ -503,7 +503,7 @@ namespace Zentabex
             scoreText.text = score.ToString();
         }
 
-        public HealthHUD MakeHealthHUD(Transform target, int startingHealth, Vector3 offset, bool isBoss)
+        public HealthHUD MakeHealthHUD(Transform target, int startingHealth, Vector3 offset, bool isBoss = false)
         {
             HealthHUD hud = Instantiate(healthHUD);
             hud.transform.SetParent(target.transform);
@@ -513,7 +513,7 @@ namespace Zentabex
             return hud;
         }
 
-        public MessageHUD MakeMessageHUD(Transform target, string title, string message, Vector3 offset, bool isAlwaysOn)
+        public MessageHUD MakeMessageHUD(Transform target, string title, string message, Vector3 offset, bool isAlwaysOn = false)
         {
             MessageHUD hud = Instantiate(messageHUD);
             hud.transform.SetParent(target.transform);
@@ -841,7 +841,7 @@ namespace Zentabex
         public void GivePlayerDoubleCoin()
         {
             coinScore.text = "<color=red>" + ScoreManager.Instance.scoreData.coinScore.ToString() + "+" + ScoreManager.Instance.scoreData.coinScore.ToString() + "</color>";
-            doubleCoinButton.interactable = true;
+            doubleCoinButton.interactable = false;
             ScoreManager.Instance.AddCoinToBalance(ScoreManager.Instance.scoreData.coinScore);
             UpdateCoinUI(ScoreManager.Instance.GetCoinBalance());
             SoundManager.Instance.Play("coin_use");
@@ -902,7 +902,7 @@ namespace Zentabex
 
         public void DisableAdAndCoinButtonHelper()
         {
-            adAndCoinWrapper.SetActive(true);
+            adAndCoinWrapper.SetActive(false);
         }
 
         public void ContinueGame()

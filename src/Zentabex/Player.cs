@@ -361,7 +361,7 @@ namespace Zentabex
                     return;
                 }
 
-                if (thingType == ThingType.barrel)
+                if (thingType == ThingType.box)
                 {
                     if (pm.im.controlType == ControlType.swipe || pm.im.controlType == ControlType.swipe2)
                     {

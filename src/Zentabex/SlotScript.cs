@@ -36,7 +36,7 @@ namespace Zentabex
 		void Awake ()
 		{
 			_button.onClick.AddListener (() => {
-				if (slotType == SlotType.ItemSlot) {
+				if (slotType == SlotType.EquipmentSlot) {
 					pm.prm.SelectSlotUI (slotType, slotIndex, false);
 				} else if (slotType == SlotType.MaterialSlot) {
 					pm.prm.SelectSlotUI (slotType, slotIndex, false);

@@ -113,6 +113,7 @@ namespace Zentabex
             }
 
             mam.mum.UpdateStageButton(GameManager.Instance.GetGameDifficulty());
+            MakeStageList(gameDifficulty);
         }
 
         public void MakeStageList(GameDifficulty gameDifficulty)

@@ -1,5 +1,5 @@
 /*
- * Stage kinds: battle, boss, town and tutorial, numbered 0 to 3.
+ * Stage kinds: normal, boss, town, tutorial, adventure and mainBoss, numbered 0 to 5.
  */
 using UnityEngine;
 
@@ -7,9 +7,11 @@ namespace Zentabex
 {
 	public enum StageType
 	{
-		battle,
+		normal,
 		boss,
 		town,
 		tutorial,
+		adventure,
+		mainBoss,
 	}
 }

@@ -1,5 +1,5 @@
 /*
- * Trap kinds numbered 0 to 5: floors first, then launchers, then machines.
+ * Trap kinds numbered 0 to 6: floors first, then launchers, then machines.
  */
 using UnityEngine;
 
@@ -13,5 +13,6 @@ namespace Zentabex
 		FireLauncher,
 		ChopMachine,
 		ForkMachine,
+		BasicMachine,
 	}
 }

@@ -1,0 +1,10 @@
+/*
+ * Map orientation as Tiled writes it.
+ */
+namespace SYNONEX
+{
+	public enum Orientation
+	{
+		orthogonal,
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for Unity Ads (UnityEngine.Advertisements): no ad is ever ready or showing.
+using System;
+
+namespace UnityEngine.Advertisements
+{
+	public static class Advertisement
+	{
+		public static bool isShowing => false;
+		public static bool IsReady(string placementId = null) => false;
+	}
+
+	public class ShowOptions { public Action<ShowResult> resultCallback { get; set; } }
+	public enum ShowResult { Failed, Skipped, Finished }
+}
