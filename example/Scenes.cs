@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Zentabex;
 
-public static class Scenes
+public static partial class Scenes
 {
     // A fresh world on persistentDataPath, with the splash scene built and each later scene built as it loads.
     public static void Start(string persistentDataPath)
@@ -59,23 +59,5 @@ public static class Scenes
             typeof(GPGSManager), typeof(QuestManager), typeof(ScoreManager), typeof(SaveManager) })
             Root(t.Name, null, t);
         Root("SplashManager", null, typeof(SplashManager));
-    }
-
-    public static void MainScene()
-    {
-        var ui = new GameObject("MainUIManager");
-        ui.SetActive(false);
-        ui.tag = "MainUIManager";
-        var mum = ui.AddComponent<MainUIManager>();
-        EngineHost.FillBlanks(mum);
-        Child<UpgradePanelScript>(mum, "upgradePanel");
-        Child<EnemyPanel>(mum, "enemyPanel");
-        Child<StagePanel>(mum, "stagePanel");
-        ui.SetActive(true);
-        Root("MainManager", "MainManager", typeof(MainManager));
-    }
-
-    public static void PlayScene()
-    {
     }
 }
