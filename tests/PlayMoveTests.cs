@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Zentabex;
+using Pathfinding;
 
 public class PlayMoveTests
 {
@@ -102,5 +103,142 @@ public class PlayMoveTests
         Assert.Equal(p.buffedHp / 2, pm.pum.hearts.Count);
         Assert.All(pm.pum.hearts, h => Assert.True(h.heartImage.enabled && h.heartImage.sprite == h.fullHeart));
         Assert.Empty(EngineHost.Exceptions);
+    }
+
+    static readonly Dictionary<Direction, KeyCode> Keys = new Dictionary<Direction, KeyCode> {
+        { Direction.Up, KeyCode.UpArrow }, { Direction.Right, KeyCode.RightArrow }, { Direction.Down, KeyCode.DownArrow }, { Direction.Left, KeyCode.LeftArrow } };
+
+    static void Key(Direction d)
+    {
+        Input.SetKey(Keys[d], true);
+        EngineHost.Step();
+        Input.SetKey(Keys[d], false);
+        EngineHost.Run(0.4f);
+    }
+
+    static Direction Toward(MapNode a, MapNode b) => b.y < a.y ? Direction.Up : b.y > a.y ? Direction.Down : b.x > a.x ? Direction.Right : Direction.Left;
+
+    static MapNode[] Path(MapNode from, MapNode to, bool floating)
+    {
+        MapNode[] found = null;
+        PathRequestManager.RequestPath(from, to, (path, ok) => found = ok ? path : null, floating);
+        return found;
+    }
+
+    // Moves one cell: the player stands on the target cell, the map's object cells follow; a bump leaves both in place.
+    static void Move(PlayManager pm, Direction d, bool moves, Action<Direction> press = null)
+    {
+        var p = pm.prm.player;
+        var map = pm.mm.map;
+        var from = p.mapNode;
+        var to = new MapNode(from.x + (d == Direction.Right ? 1 : d == Direction.Left ? -1 : 0), from.y + (d == Direction.Down ? 1 : d == Direction.Up ? -1 : 0));
+        (press ?? Key)(d);
+        Assert.Equal(moves ? to : from, p.mapNode);
+        Assert.Equal(d, p.direction);
+        Assert.True(p.transform.position == pm.mm.GetPositionFromMapNode(p.mapNode));
+        Assert.Equal((int)MapObjectType.player, map.objects[p.mapNode.x, p.mapNode.y]);
+        if (moves) Assert.Equal((int)MapObjectType.empty, map.objects[from.x, from.y]);
+    }
+
+    static void WalkTo(PlayManager pm, MapNode goal)
+    {
+        foreach (var n in Path(pm.prm.player.mapNode, goal, false)) Move(pm, Toward(pm.prm.player.mapNode, n), true);
+    }
+
+    static void Swipe(Direction d)
+    {
+        Input.mousePosition = new Vector3(100, 100, 0);
+        Input.SetMouseButton(0, true);
+        EngineHost.Step();
+        Input.mousePosition = new Vector3(d == Direction.Right ? 130 : d == Direction.Left ? 70 : 100, d == Direction.Up ? 130 : d == Direction.Down ? 70 : 100, 0);
+        EngineHost.Step();
+        Input.SetMouseButton(0, false);
+        EngineHost.Run(0.4f);
+    }
+
+    [Fact]
+    public void MovesBySwipeKeysAndDpad()
+    {
+        var pm = Enter(1, "dpad");
+        var im = pm.im;
+        var pads = new Dictionary<Direction, UnityEngine.UI.Button> { { Direction.Up, im.arrowUpButton }, { Direction.Down, im.arrowDownButton } };
+        Action<Direction> pad = d => { pads[d].onClick.Invoke(); EngineHost.Run(0.4f); };
+        Move(pm, Direction.Up, true, pad);
+        Move(pm, Direction.Down, true, pad);
+        Move(pm, Direction.Down, false, pad);                    // the bottom wall
+
+        pm = Enter(1);
+        EngineHost.Run(1f);
+        pm.em.spawnedEnemyList.ForEach(e => e.StopThink());     // enemies hold still so the walk is the player's alone
+        var map = pm.mm.map;
+        Move(pm, Direction.Up, true, Swipe);
+        Move(pm, Direction.Down, true, Swipe);
+        Move(pm, Direction.Down, false);                         // wall
+        WalkTo(pm, new MapNode(8, 28));
+        Assert.Equal((int)TileType.water, map.terrain[8, 27]);
+        Move(pm, Direction.Up, false);                           // water
+        WalkTo(pm, new MapNode(0, 29));
+        Move(pm, Direction.Left, false);                         // map edge
+        WalkTo(pm, new MapNode(0, 19));
+        Assert.Equal((int)MapObjectType.nonstandable, map.objects[0, 18]);
+        Move(pm, Direction.Up, false);                           // a thing (a stump)
+
+        // into the top sector: the bottom sector is hidden, its blocks go back to the pool; back down: rendered again from the pool
+        var mm = pm.mm;
+        var bottom = mm.terrainSpawnedDictionary[3].ToList();
+        WalkTo(pm, new MapNode(0, 10));
+        Move(pm, Direction.Up, true);
+        CheckSectors(pm);
+        Assert.All(bottom, b => Assert.False(b.activeSelf));
+        Move(pm, Direction.Down, true);
+        CheckSectors(pm);
+        Assert.Equal(bottom.OrderBy(b => b.GetInstanceID()), mm.terrainSpawnedDictionary[3].OrderBy(b => b.GetInstanceID()));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // Shortest length by breadth-first search over the same grid, as a check on the A* search.
+    static int Shortest(Node[,] grid, MapNode from, MapNode to, bool floating)
+    {
+        var dist = new Dictionary<MapNode, int> { { from, 0 } };
+        var queue = new Queue<MapNode>(new[] { from });
+        while (queue.Count > 0)
+        {
+            var a = queue.Dequeue();
+            if (a.Equals(to)) return dist[a];
+            foreach (var b in new[] { new MapNode(a.x + 1, a.y), new MapNode(a.x - 1, a.y), new MapNode(a.x, a.y + 1), new MapNode(a.x, a.y - 1) })
+                if (b.x >= 0 && b.y >= 0 && b.x < grid.GetLength(0) && b.y < grid.GetLength(1) && !dist.ContainsKey(b)
+                    && (b.Equals(to) || (floating ? grid[b.x, b.y].flyable : grid[b.x, b.y].walkable)))
+                {
+                    dist[b] = dist[a] + 1;
+                    queue.Enqueue(b);
+                }
+        }
+        return -1;
+    }
+
+    [Fact]
+    public void FindsPaths()
+    {
+        var pm = Enter(1);
+        var grid = pm.mm.grid;
+        var player = pm.prm.player.mapNode;
+        foreach (var (from, to, floating) in new[] { (new MapNode(4, 9), player, false), (new MapNode(8, 28), new MapNode(8, 25), false), (new MapNode(8, 28), new MapNode(8, 25), true) })
+        {
+            var path = Path(from, to, floating);
+            Assert.Equal(Shortest(grid, from, to, floating), path.Length);
+            Assert.Equal(to, path.Last());
+            var at = from;
+            foreach (var n in path)
+            {
+                Assert.Equal(1, Math.Abs(n.x - at.x) + Math.Abs(n.y - at.y));
+                Assert.True(n.Equals(to) || (floating ? grid[n.x, n.y].flyable : grid[n.x, n.y].walkable));
+                at = n;
+            }
+        }
+        Assert.True(Path(new MapNode(8, 28), new MapNode(8, 25), true).Length < Path(new MapNode(8, 28), new MapNode(8, 25), false).Length);
+        Assert.Contains(Path(new MapNode(8, 28), new MapNode(8, 25), true), n => pm.mm.map.terrain[n.x, n.y] == (int)TileType.water);
+        Assert.True(Path(new MapNode(4, 9), player, false).Length > 20);   // round the shrine and things in the way
+        Assert.Null(Path(player, new MapNode(4, 2), false));               // shut in behind the gate
+        Assert.Null(Path(player, new MapNode(4, 2), true));
     }
 }
