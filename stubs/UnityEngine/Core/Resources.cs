@@ -88,6 +88,13 @@ namespace UnityEngine
                     f.SetValue(last, As(ch, ft));
                 }
                 else if (ft != typeof(string) && val.StartsWith("prefab ")) f.SetValue(last, As(Load(val.Substring(7).Trim()) as GameObject, ft));
+                else if (ft != typeof(string) && val == "root") f.SetValue(last, As(root, ft));
+                else if (ft != typeof(string) && val.StartsWith("instance "))
+                {
+                    var g = EngineHost.MakePrefab(Object.Instantiate(Load(val.Substring(9).Trim()) as GameObject));
+                    g.transform.SetParent(root.transform, false);
+                    f.SetValue(last, As(g, ft));
+                }
                 else f.SetValue(last, ft.IsEnum ? Enum.Parse(ft, val) : Convert.ChangeType(val, ft, CultureInfo.InvariantCulture));
             }
             foreach (var c in root.GetComponentsInChildren<Component>(true))

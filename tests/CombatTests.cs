@@ -1,0 +1,416 @@
+// Issue 6: combat, enemies, bombs, damage, death, revive and game over on the play scene.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using SYNONEX;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Zentabex;
+
+public class CombatTests
+{
+    static PlayManager Pm => GameObject.FindGameObjectWithTag("PlayManager").GetComponent<PlayManager>();
+
+    // A new run on stage 1 (difficulty 1, the map of the fixed seed: the player at (4,29) facing up, free cells around).
+    static PlayManager Enter(int stage = 1, string dataPath = null)
+    {
+        Harness.StartToMain(dataPath);
+        EngineHost.Exceptions.Clear();
+        GameManager.Instance.SetTutorialStatus(1);
+        var main = UnityEngine.Object.FindObjectOfType<MainManager>();
+        main.startStageNumber = stage;
+        main.PrepareStartGame();
+        Harness.Until(() => SceneManager.GetActiveScene().name == "play");
+        EngineHost.Run(0.5f);
+        UnityEngine.Random.InitState(1);
+        return Pm;
+    }
+
+    static Enemy Spawn(PlayManager pm, int x, int y, string id = "slime", string boss = null)
+    {
+        pm.em.SpawnEnemy(new MapNode(x, y), new ObjectProperty { objectId = id, generalParam1 = boss }, GameManager.Instance.GetGameDifficulty());
+        return pm.em.spawnedEnemyList.Last();
+    }
+
+    static T Put<T>(PlayManager pm, int x, int y, string id) where T : Component
+    {
+        pm.om.SpawnObject(new MapNode(x, y), MapObjectType.nonstandable, new ObjectProperty { objectId = id });
+        return pm.om.GetObjectsFromDic(new MapNode(x, y)).Select(g => g.GetComponent<T>()).Last(c => c != null);
+    }
+
+    static void Swipe(Direction d)
+    {
+        Input.mousePosition = new Vector3(100, 100, 0);
+        Input.SetMouseButton(0, true);
+        EngineHost.Step();
+        Input.mousePosition = new Vector3(d == Direction.Right ? 130 : d == Direction.Left ? 70 : 100, d == Direction.Up ? 130 : d == Direction.Down ? 70 : 100, 0);
+        EngineHost.Step();
+        Input.SetMouseButton(0, false);
+        EngineHost.Run(0.2f);
+    }
+
+    static void Press(KeyCode k)
+    {
+        Input.SetKey(k, true);
+        EngineHost.Step();
+        Input.SetKey(k, false);
+        EngineHost.Run(0.4f);
+    }
+
+    static bool Said(string text) => UnityEngine.Object.FindObjectsOfType<CanvasMessageHudScript>().Any(h => h.messageText.text == text);
+    static string T(string key) => LanguageManager.Instance.GetTranslate(key);
+    static int Halves(System.Collections.Generic.IEnumerable<HeartImageScript> hearts) =>
+        hearts.Sum(h => !h.heartImage.enabled ? 0 : h.heartImage.sprite == h.fullHeart ? 2 : 1);
+
+    // The contact of an arrow's tip with a body, as the engine would report it.
+    static void Hit(Projectile arrow, Component body) =>
+        typeof(ProjectileTip).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(arrow.GetComponentInChildren<ProjectileTip>(), new object[] { body.GetComponent<Collider>() });
+
+    static int Db(string sql)
+    {
+        var db = new SQLiteDB();
+        db.Open(Application.persistentDataPath + "/playerdb.db");
+        var q = new SQLiteQuery(db, sql);
+        q.Step();
+        int v = q.GetInteger("v");
+        q.Release();
+        db.Close();
+        return v;
+    }
+
+    [Fact]
+    public void MeleeSwipeHitsEnemyAndWearsWeaponUntilItBreaks()
+    {
+        var pm = Enter();
+        var p = pm.prm.player;
+        var golem = Spawn(pm, 5, 29, "golem");
+        Swipe(Direction.Right);
+        Assert.Equal(Direction.Right, p.direction);
+        Assert.True(p.isPlayerAttacking);
+        Assert.Contains("attack_sword", p.animator.triggers);
+        Assert.Equal(10, pm.prm.weaponSlot.durability);
+        p.Attack();
+        int damage = Said(T("ui_critical")) ? 4 : 3;
+        Assert.Equal(6 - damage, golem.health);
+        Assert.Equal(golem.health, Halves(golem.healthHUD.hearts));
+        Assert.Equal(9, pm.prm.weaponSlot.durability);
+        Assert.Equal(9f, pm.pum.equipSlots[0].durabilitySlider.value);
+        Harness.Until(() => !p.isPlayerAttacking);
+
+        pm.prm.weaponSlot.durability = 1;
+        Swipe(Direction.Right);
+        p.Attack();
+        Assert.Equal(ItemType.none, pm.prm.weaponSlot.itemType);
+        Assert.False(pm.pum.equipSlots[0].itemImage.enabled);
+        Assert.Equal(WeaponType.fist, p.weapon.weaponType);
+        Assert.True(Said(T("ui_weapon") + "  损坏"));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void BowShotsUseCapacityReloadAndArrowsHit()
+    {
+        var pm = Enter();
+        var p = pm.prm.player;
+        var icon = ((GameObject)Resources.Load("prefab/hud/projectileslot")).GetComponent<ProjectileSlot>();
+        (icon.activeColor, icon.disableColor) = (Color.white, Color.black);
+        var bow = RepositoryManager.Instance.weaponDictionary["bow_wooden"];
+        pm.prm.GiveItemToPlayer(bow, RepositoryManager.Instance.GetItemStats("bow_wooden").durability, 1);
+        var hud = p.capacityHUD;
+        Assert.True(hud.container.gameObject.activeSelf);
+        Assert.Equal(3, hud.projectileSlots.Count);
+        var golem = Spawn(pm, 4, 26, "golem");
+        for (int shot = 1; shot <= 3; shot++)
+        {
+            Harness.Until(() => !p.isPlayerAttacking);
+            Swipe(Direction.Up);
+            Assert.Contains("attack_bow", p.animator.triggers);
+            p.Attack();
+            Assert.Equal(3 - shot, p.remainProjectile);
+            Assert.Equal(3 - shot, hud.projectileSlots.Count(s => s.projectileImage.color.Equals(s.activeColor)));
+            var arrow = UnityEngine.Object.FindObjectsOfType<Projectile>().Single();
+            Assert.Equal((new MapNode(4, 28), Direction.Up, "Player"), (arrow.mapNode, arrow.direction, arrow.from));
+            if (shot == 1)
+            {
+                Hit(arrow, golem);
+                Assert.InRange(golem.health, 2, 3);
+                EngineHost.Step();
+                Assert.False(arrow);
+            }
+            else
+            {
+                EngineHost.Run(4 * 0.134f);
+                Assert.False(arrow);
+            }
+        }
+        Assert.True(p.isProjectileReloading);
+        Assert.Contains("reloading", hud.animator.triggers);
+        Swipe(Direction.Up);
+        Assert.Equal(0, p.remainProjectile);
+        EngineHost.Run(3f);
+        Assert.False(p.isProjectileReloading);
+        Assert.Equal(3, p.remainProjectile);
+        Assert.Equal(3, hud.projectileSlots.Count(s => s.projectileImage.color.Equals(s.activeColor)));
+        Assert.Equal(5, pm.prm.weaponSlot.durability);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void BombFromTheSlotBlastsTheCrossUntilWalls()
+    {
+        var pm = Enter();
+        var p = pm.prm.player;
+        int bombs = pm.prm.bombSlot.quantity;
+        Press(KeyCode.W);
+        Assert.Equal(bombs - 1, pm.prm.bombSlot.quantity);
+        Assert.Equal((bombs - 1).ToString(), pm.pum.instantSlots[pm.prm.bombSlotIndex].quantityText.text);
+        var bomb = UnityEngine.Object.FindObjectOfType<Bomb>();
+        Assert.Equal(new MapNode(4, 29), bomb.mapNode);
+        Press(KeyCode.LeftArrow);
+        Assert.Equal(new MapNode(3, 29), p.mapNode);
+        var near = Spawn(pm, 4, 27);
+        var right = Spawn(pm, 6, 29);
+        var far = Spawn(pm, 4, 26);
+        var box = Put<Box>(pm, 2, 29, "box_type1");
+        var tree = Put<Zentabex.Tree>(pm, 4, 28, "tree_field");
+        var rock = Put<Rock>(pm, 5, 29, "rock_stone");
+        bomb.Attack();
+        Assert.True(near.dead && right.dead);
+        Assert.False(far.dead);
+        Assert.True(box.dead && tree.dead && rock.dead);
+        Assert.Equal(6 - 10, p.health);
+        Assert.True(pm.prm.isPlayerDead);
+        Assert.Equal(2, ScoreManager.Instance.scoreData.killScore);
+        // the centre, two cells up, right and left; the wall below stops that arm
+        Assert.Equal(7, UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == "bombEffectWithGroundBurnt(Clone)"));
+        EngineHost.Step();
+        Assert.False(bomb);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void EnemyNoticesTracesAndAttacksThePlayer()
+    {
+        var pm = Enter();
+        var p = pm.prm.player;
+        var map = pm.mm.map;
+        var slime = Spawn(pm, 4, 25);
+        Harness.Until(() => slime.transform.childCount > 2, 2f);
+        Assert.Contains(slime.transform.Cast<Transform>(), t => t.name.StartsWith("exclamationPrefab"));
+        Harness.Until(() => slime.mapNode.y == 28);
+        Assert.Equal((int)MapObjectType.enemy, map.objects[4, 28]);
+        Assert.Equal((int)MapObjectType.empty, map.objects[4, 25]);
+        Harness.Until(() => slime.animator.triggers.Contains("attack"));
+        Assert.Equal(Direction.Down, slime.direction);
+        slime.Attack();
+        Assert.Equal(5, p.health);
+        Assert.True(Said("1"));
+        Assert.Equal(5, Halves(pm.pum.hearts));
+
+        var archer = Spawn(pm, 1, 29, "archer");
+        Harness.Until(() => archer.direction == Direction.Right && archer.animator.triggers.Contains("bow"));
+        archer.Attack();
+        var arrow = UnityEngine.Object.FindObjectsOfType<Projectile>().Single();
+        Assert.Equal((new MapNode(2, 29), "Archer"), (arrow.mapNode, arrow.from));
+        EngineHost.Run(1.1f);
+        Hit(arrow, p);
+        Assert.Equal(4, p.health);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void HoldEscapeAndRandomMoversAndHiddenSectors()
+    {
+        var pm = Enter();
+        var hold = Spawn(pm, 3, 29);
+        hold.data.movementType = EnemyMovementType.hold;
+        var holdFar = Spawn(pm, 4, 27);
+        holdFar.data.movementType = EnemyMovementType.hold;
+        pm.om.GetObjectsFromDic(new MapNode(4, 4))[0].GetComponent<Door>().OpenDoor(); // the escape target lies behind the door on this map
+        var escape = Spawn(pm, 6, 27);
+        escape.data.movementType = EnemyMovementType.escape;
+        var wander = Spawn(pm, 2, 26);
+        wander.data.movementType = EnemyMovementType.random;
+        EngineHost.Run(3f);
+        Assert.Equal((new MapNode(3, 29), Direction.Right), (hold.mapNode, hold.direction));
+        Assert.Equal(new MapNode(4, 27), holdFar.mapNode);
+        Assert.NotEqual(new MapNode(6, 27), escape.mapNode);
+        Assert.NotEqual(new MapNode(2, 26), wander.mapNode);
+
+        // a sector the map hides (as RenderTerrains does) stops its enemies' thinking
+        var sector = pm.mm.enemySectorList[wander.mapNode.y / Map.sectorHeight];
+        sector.gameObject.SetActive(false);
+        var at = wander.mapNode;
+        EngineHost.Run(3f);
+        Assert.Equal(at, wander.mapNode);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void EnemyShieldDodgeKnockbackDeathRewardAndCombo()
+    {
+        var pm = Enter();
+        var map = pm.mm.map;
+        var e = Spawn(pm, 1, 20);
+        e.contents = "coin_yellow";
+        e.data.hasShield = true;
+        e.TakeDamage(1, Direction.Up, false, "Player");
+        Assert.True(e.data.hasShield && Said(T("ui_block")));
+        e.TakeDamage(1, Direction.Right, false, "Player");
+        Assert.False(e.data.hasShield);
+        Assert.Contains("offshield", e.animator.triggers);
+        Assert.Equal(2, e.health);
+        e.data.defense = 48;
+        e.TakeDamage(1, Direction.Up, false, "Player");
+        Assert.Equal(2, e.health);
+        e.data.defense = 0;
+        e.TakeDamage(1, Direction.Up, true, "Player");
+        Assert.Equal(1, e.health);
+        Assert.Equal(new MapNode(1, 19), e.mapNode);
+        Assert.Equal((int)MapObjectType.enemy, map.objects[1, 19]);
+        Assert.Equal((int)MapObjectType.empty, map.objects[1, 20]);
+        EngineHost.Run(0.5f);
+
+        var second = Spawn(pm, 2, 21);
+        e.TakeDamage(1, Direction.Up, false, "Player");
+        second.TakeDamage(5, Direction.Up, false, "Player");
+        Assert.True(e.dead && second.dead);
+        Assert.Equal((1, 1), (RepositoryManager.Instance.GetEnemyHistory("slime"), Db("select killed as v from enemyHistory where enemyId='slime'")));
+        Assert.Equal(2, ScoreManager.Instance.scoreData.killScore);
+        EngineHost.Step();
+        Assert.True(Said(T("ui_combo_2")));
+        Assert.False(e.gameObject.activeSelf);
+        Assert.DoesNotContain(e, pm.em.spawnedEnemyList);
+        Assert.Contains(pm.om.GetObjectsFromDic(new MapNode(1, 19)), g => g.GetComponent<FieldItem>()?.itemId == "coin_yellow");
+        Assert.Equal((int)MapObjectType.empty, map.objects[2, 21]);
+        EngineHost.Run(3.1f);
+        Assert.Equal(4, ScoreManager.Instance.scoreData.comboScore);
+
+        pm = Enter(2);
+        var gate = pm.om.gateList.Single();
+        Assert.False(gate.isOpen);
+        pm.em.spawnedEnemyList.Single(x => x.isBoss).TakeDamage(99, Direction.Up, false, "Player");
+        Assert.True(gate.isOpen);
+        Assert.Equal((int)MapObjectType.standable, pm.mm.map.objects[4, 4]);
+        Assert.Equal(1 + 10, ScoreManager.Instance.scoreData.killScore);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void PlayerGearWearsBlocksKnockbackAndDeathDropsRevivePanel()
+    {
+        var pm = Enter();
+        var p = pm.prm.player;
+        var repo = RepositoryManager.Instance;
+        foreach (var id in new[] { "armor_leather", "shield_wooden", "helmet_leather" })
+            pm.prm.GiveItemToPlayer(repo.itemDictionary[id], 10, 1);
+        var golem = Spawn(pm, 3, 29, "golem");
+        Harness.Until(() => golem.direction == Direction.Right && !golem.isCharacterRotating);
+        golem.Attack();
+        Assert.Equal(new[] { 9, 9, 9 }, new[] { pm.prm.armorSlot.durability, pm.prm.shieldSlot.durability, pm.prm.helmetSlot.durability });
+        if (Said(T("ui_block"))) Assert.Equal((6, new MapNode(4, 29)), (p.health, p.mapNode));
+        else
+        {
+            Assert.True(Said("2"));
+            Assert.Equal(4, p.health);
+            EngineHost.Run(0.3f);
+            Assert.Equal(new MapNode(5, 29), p.mapNode);
+        }
+        Assert.Equal(p.health, Halves(pm.pum.hearts));
+        for (int i = 0; i < 20 && !p.dead; i++)
+        {
+            EngineHost.Run(1.1f);
+            p.TakeDamage(2, Direction.Up, false, "Golem");
+        }
+        Assert.True(p.dead && pm.prm.isPlayerDead && !pm.isGamePlaying);
+        Assert.Equal(0, Halves(pm.pum.hearts));
+        Assert.Contains("fall", pm.pum.deadPanelAnimator.triggers);
+        Assert.Equal("100", pm.pum.reviveCostText.text);
+        Assert.False(pm.pum.continueWithCoinButton.interactable);
+        EngineHost.Step();
+        Assert.Equal(3, pm.pum.reviveHeartContainer.childCount);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    static void Die(PlayManager pm)
+    {
+        pm.prm.player.TakeDamage(99, Direction.Up, false, "Slime");
+        EngineHost.Step();
+    }
+
+    [Fact]
+    public void ReviveWithCoinsOrAdThenSecondDeathEndsTheRun()
+    {
+        var pm = Enter();
+        var p = pm.prm.player;
+        var prm = pm.prm;
+        ScoreManager.Instance.AddCoinToBalance(150);
+        prm.BreakItemInSlot(prm.weaponSlotIndex);
+        prm.toolSlot.durability = 3;
+        Die(pm);
+        var slime = Spawn(pm, 4, 25);
+        Assert.True(pm.pum.continueWithCoinButton.interactable);
+        EngineHost.Run(2f);
+        Assert.Equal(new MapNode(4, 25), slime.mapNode);
+        pm.pum.continueWithCoinButton.onClick.Invoke();
+        Assert.Equal(50, ScoreManager.Instance.GetCoinBalance());
+        Assert.Equal("50", pm.pum.coinText.text);
+        Assert.Equal(p.buffedHp, p.health);
+        Assert.False(p.dead || prm.isPlayerDead);
+        Assert.True(GameManager.Instance.isPlayerRevived && p.deathRing.gameObject.activeSelf);
+        Assert.Equal(ItemType.weapon, prm.weaponSlot.itemType);
+        Assert.Equal(10, prm.toolSlot.durability);
+        Assert.Contains("continue", pm.pum.deadPanelAnimator.triggers);
+        EngineHost.Run(4.5f);
+        Assert.True(pm.isGamePlaying);
+        Harness.Until(() => slime.mapNode.y > 25);
+
+        EngineHost.Run(1.1f);
+        Die(pm);
+        Assert.True(pm.isGamePlaying == false && p.dead);
+        Assert.Contains("gameover", pm.pum.deadPanelAnimator.triggers);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<Tombstone>());
+
+        pm = Enter();
+        Die(pm);
+        pm.pum.continueWithAdButton.onClick.Invoke();
+        Assert.Equal(pm.prm.player.buffedHp, pm.prm.player.health);
+        Assert.True(GameManager.Instance.isPlayerRevived && !pm.prm.isPlayerDead);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void GameOverRemovesSavePlacesTombstoneAndKeepsBestScore()
+    {
+        var pm = Enter();
+        var save = Path.Combine(Application.persistentDataPath, "save.data");
+        pm.SaveGame();
+        Assert.True(File.Exists(save));
+        pm.AddScore(3, ScoreType.kill);
+        pm.AddScore(2, ScoreType.coin);
+        pm.AddScore(1, ScoreType.shrine);
+        Die(pm);
+        pm.pum.gameOverButton.onClick.Invoke();
+        Assert.False(File.Exists(save));
+        var stone = UnityEngine.Object.FindObjectOfType<Tombstone>();
+        Assert.True(stone.transform.position == pm.mm.GetPositionFromMapNode(pm.prm.player.mapNode));
+        Assert.Contains("dead", pm.prm.player.animator.triggers);
+        var ui = pm.pum;
+        Assert.Equal(new[] { "3", "0", "2", "0", "1", "0" }, new[] { ui.killScore, ui.comboScore, ui.coinScore, ui.craftingScore, ui.shrineScore, ui.questScore }.Select(t => t.text));
+        Assert.Equal("6 <color=red>(" + T("ui_best") + ")</color>", ui.totalScore.text);
+        Assert.Equal(6, ScoreManager.Instance.GetBestScore());
+        Assert.True(ui.doubleCoinButton.interactable);
+
+        pm = Enter(1, Application.persistentDataPath);
+        Assert.Equal(6, ScoreManager.Instance.GetBestScore());
+        pm.AddScore(2, ScoreType.kill);
+        Die(pm);
+        pm.pum.gameOverButton.onClick.Invoke();
+        Assert.Equal("2", pm.pum.totalScore.text);
+        Assert.Equal(6, ScoreManager.Instance.GetBestScore());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+}
