@@ -184,10 +184,17 @@ public class CombatTests
         Assert.Equal(6 - 10, p.health);
         Assert.True(pm.prm.isPlayerDead);
         Assert.Equal(2, ScoreManager.Instance.scoreData.killScore);
-        // the centre, two cells up, right and left; the wall below stops that arm
         Assert.Equal(7, UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == "bombEffectWithGroundBurnt(Clone)"));
         EngineHost.Step();
         Assert.False(bomb);
+        // a wall stops an arm: a bomb (placed as InstallBomb does) below the top wall spares the cell behind it
+        bomb = UnityEngine.Object.Instantiate(p.bombPrefab, pm.mm.GetPositionFromMapNode(new MapNode(2, 5)), Quaternion.identity);
+        bomb.Init(new MapNode(2, 5));
+        var before = Spawn(pm, 2, 6);
+        var behind = Spawn(pm, 2, 3);
+        bomb.Attack();
+        Assert.True(before.dead);
+        Assert.False(behind.dead);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -210,14 +217,16 @@ public class CombatTests
         Assert.True(Said("1"));
         Assert.Equal(5, Halves(pm.pum.hearts));
 
+        EngineHost.Run(1.1f);
         var archer = Spawn(pm, 1, 29, "archer");
         Harness.Until(() => archer.direction == Direction.Right && archer.animator.triggers.Contains("bow"));
         archer.Attack();
         var arrow = UnityEngine.Object.FindObjectsOfType<Projectile>().Single();
         Assert.Equal((new MapNode(2, 29), "Archer"), (arrow.mapNode, arrow.from));
-        EngineHost.Run(1.1f);
         Hit(arrow, p);
         Assert.Equal(4, p.health);
+        EngineHost.Step();
+        Assert.False(arrow);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -240,12 +249,18 @@ public class CombatTests
         Assert.NotEqual(new MapNode(6, 27), escape.mapNode);
         Assert.NotEqual(new MapNode(2, 26), wander.mapNode);
 
-        // a sector the map hides (as RenderTerrains does) stops its enemies' thinking
-        var sector = pm.mm.enemySectorList[wander.mapNode.y / Map.sectorHeight];
-        sector.gameObject.SetActive(false);
-        var at = wander.mapNode;
+        // an enemy of sector 0 (seeing far) stops while the map hides its sector and wakes when it is shown again
+        var top = Spawn(pm, 2, 6);
+        top.data.sight = 99;
+        Harness.Until(() => !top.mapNode.Equals(new MapNode(2, 6)) && !top.isCharacterMoving);
+        var stage = pm.currentStageData;
+        pm.mm.RenderTerrains(39, stage);
+        Assert.False(pm.mm.enemySectorList[0].gameObject.activeSelf);
+        var at = top.mapNode;
         EngineHost.Run(3f);
-        Assert.Equal(at, wander.mapNode);
+        Assert.Equal(at, top.mapNode);
+        pm.mm.RenderTerrains(29, stage);
+        Harness.Until(() => !top.mapNode.Equals(at), 3f);
         Assert.Empty(EngineHost.Exceptions);
     }
 
