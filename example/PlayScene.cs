@@ -23,6 +23,8 @@ public static partial class Scenes
         ui.canvasMessageHUD = Prefab("canvasMessageHUD", typeof(CanvasMessageHudScript)).GetComponent<CanvasMessageHudScript>();
         ui.reviveHeartPrefab = Prefab("reviveHeart", typeof(ReviveHeart)).transform;
         EngineHost.FillBlanks(ui.giveUpOnPauseButton.gameObject.AddComponent<LanguageComponent>());
+        ui.pausePanel = ui.pauseAnimator.transform;
+        ui.pausePanel.gameObject.AddComponent<PausePanel>();
         var craft = Child<CraftPanelScript>(ui, "craftPanel");
         craft.craftSlotPrefab = Prefab("craftSlot", typeof(CraftSlotScript)).transform;
         craft.materialPrefab = Prefab("material", typeof(MaterialRequireScript)).transform;
