@@ -74,6 +74,7 @@ public class PlayMoveTests
         CheckStage(Enter(2), 10, true);
         var pm = Enter(1);
         CheckStage(pm, 20, true);
+        Assert.Equal(pm.currentStageData.enemyCount, pm.em.spawnedEnemyList.Count(e => !e.isBoss));   // the chunks hold none
         Assert.Contains(pm.om.spawnedObjectDic.Values.SelectMany(d => d.Values).SelectMany(l => l), g => g.GetComponent<FieldItem>()?.itemId == "mushroom");
         pm.ProcessStageEvent("clear");
         Harness.Until(() => Pm != pm && Pm.isGamePlaying);
