@@ -92,6 +92,7 @@ public class CombatTests
         Assert.True(p.isPlayerAttacking);
         Assert.Contains("attack_sword", p.animator.triggers);
         Assert.Equal(10, pm.prm.weaponSlot.durability);
+        UnityEngine.Random.InitState(1); // the critical and dodge rolls come next
         p.Attack();
         int damage = Said(T("ui_critical")) ? 4 : 3;
         Assert.Equal(6 - damage, golem.health);
@@ -128,6 +129,7 @@ public class CombatTests
             Harness.Until(() => !p.isPlayerAttacking);
             Swipe(Direction.Up);
             Assert.Contains("attack_bow", p.animator.triggers);
+            UnityEngine.Random.InitState(1);
             p.Attack();
             Assert.Equal(3 - shot, p.remainProjectile);
             Assert.Equal(3 - shot, hud.projectileSlots.Count(s => s.projectileImage.color.Equals(s.activeColor)));
@@ -148,9 +150,12 @@ public class CombatTests
         }
         Assert.True(p.isProjectileReloading);
         Assert.Contains("reloading", hud.animator.triggers);
+        int shots = p.animator.triggers.Count(t => t == "attack_bow");
         Swipe(Direction.Up);
-        Assert.Equal(0, p.remainProjectile);
-        EngineHost.Run(3f);
+        Assert.Equal(shots, p.animator.triggers.Count(t => t == "attack_bow"));
+        EngineHost.Run(2f);
+        Assert.True(p.isProjectileReloading);
+        EngineHost.Run(0.5f);
         Assert.False(p.isProjectileReloading);
         Assert.Equal(3, p.remainProjectile);
         Assert.Equal(3, hud.projectileSlots.Count(s => s.projectileImage.color.Equals(s.activeColor)));
@@ -205,8 +210,7 @@ public class CombatTests
         var p = pm.prm.player;
         var map = pm.mm.map;
         var slime = Spawn(pm, 4, 25);
-        Harness.Until(() => slime.transform.childCount > 2, 2f);
-        Assert.Contains(slime.transform.Cast<Transform>(), t => t.name.StartsWith("exclamationPrefab"));
+        Harness.Until(() => slime.transform.Cast<Transform>().Any(t => t.name == "exclamationPrefab(Clone)"), 2f);
         Harness.Until(() => slime.mapNode.y == 28);
         Assert.Equal((int)MapObjectType.enemy, map.objects[4, 28]);
         Assert.Equal((int)MapObjectType.empty, map.objects[4, 25]);
@@ -269,6 +273,7 @@ public class CombatTests
     {
         var pm = Enter();
         var map = pm.mm.map;
+        QuestManager.Instance.questId = "enemy";
         var e = Spawn(pm, 1, 20);
         e.contents = "coin_yellow";
         e.data.hasShield = true;
@@ -295,6 +300,7 @@ public class CombatTests
         Assert.True(e.dead && second.dead);
         Assert.Equal((1, 1), (RepositoryManager.Instance.GetEnemyHistory("slime"), Db("select killed as v from enemyHistory where enemyId='slime'")));
         Assert.Equal(2, ScoreManager.Instance.scoreData.killScore);
+        Assert.Equal("2/10", pm.pum.questValue.text);
         EngineHost.Step();
         Assert.True(Said(T("ui_combo_2")));
         Assert.False(e.gameObject.activeSelf);
@@ -404,9 +410,8 @@ public class CombatTests
         var save = Path.Combine(Application.persistentDataPath, "save.data");
         pm.SaveGame();
         Assert.True(File.Exists(save));
-        pm.AddScore(3, ScoreType.kill);
-        pm.AddScore(2, ScoreType.coin);
-        pm.AddScore(1, ScoreType.shrine);
+        foreach (var t in new[] { ScoreType.kill, ScoreType.combo, ScoreType.coin, ScoreType.craft, ScoreType.shrine, ScoreType.quest })
+            pm.AddScore(1 + (int)t, t);
         Die(pm);
         pm.pum.gameOverButton.onClick.Invoke();
         Assert.False(File.Exists(save));
@@ -414,18 +419,22 @@ public class CombatTests
         Assert.True(stone.transform.position == pm.mm.GetPositionFromMapNode(pm.prm.player.mapNode));
         Assert.Contains("dead", pm.prm.player.animator.triggers);
         var ui = pm.pum;
-        Assert.Equal(new[] { "3", "0", "2", "0", "1", "0" }, new[] { ui.killScore, ui.comboScore, ui.coinScore, ui.craftingScore, ui.shrineScore, ui.questScore }.Select(t => t.text));
-        Assert.Equal("6 <color=red>(" + T("ui_best") + ")</color>", ui.totalScore.text);
-        Assert.Equal(6, ScoreManager.Instance.GetBestScore());
+        Assert.Equal(new[] { "1", "2", "3", "4", "5", "7" }, new[] { ui.killScore, ui.comboScore, ui.coinScore, ui.craftingScore, ui.shrineScore, ui.questScore }.Select(t => t.text));
+        Assert.Equal("22 <color=red>(" + T("ui_best") + ")</color>", ui.totalScore.text);
+        Assert.Equal(22, ScoreManager.Instance.GetBestScore());
         Assert.True(ui.doubleCoinButton.interactable);
 
+        // the next run (same data) scores less: no mark, the best kept; unanswered, the revive counter ends the run
         pm = Enter(1, Application.persistentDataPath);
-        Assert.Equal(6, ScoreManager.Instance.GetBestScore());
+        Assert.Equal(22, ScoreManager.Instance.GetBestScore());
         pm.AddScore(2, ScoreType.kill);
         Die(pm);
-        pm.pum.gameOverButton.onClick.Invoke();
+        EngineHost.Run(9f);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<Tombstone>());
+        EngineHost.Run(2f);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<Tombstone>());
         Assert.Equal("2", pm.pum.totalScore.text);
-        Assert.Equal(6, ScoreManager.Instance.GetBestScore());
+        Assert.Equal(22, ScoreManager.Instance.GetBestScore());
         Assert.Empty(EngineHost.Exceptions);
     }
 }
