@@ -16,6 +16,7 @@ public class CombatTests
     // A new run on stage 1 (difficulty 1, the map of the fixed seed: the player at (4,29) facing up, free cells around).
     static PlayManager Enter(int stage = 1, string dataPath = null)
     {
+        UnityEngine.Random.InitState(1);
         Harness.StartToMain(dataPath);
         EngineHost.Exceptions.Clear();
         GameManager.Instance.SetTutorialStatus(1);
@@ -168,12 +169,17 @@ public class CombatTests
     {
         var pm = Enter();
         var p = pm.prm.player;
-        int bombs = pm.prm.bombSlot.quantity;
+        pm.prm.bombSlot.quantity = 1;
+        pm.pum.instantSlots[pm.prm.bombSlotIndex]._button.onClick.Invoke();
+        Press(KeyCode.W); // none left: nothing placed
+        pm.prm.GiveItemToPlayer(RepositoryManager.Instance.bombDictionary["bomb"], 0, 1);
         Press(KeyCode.W);
-        Assert.Equal(bombs - 1, pm.prm.bombSlot.quantity);
-        Assert.Equal((bombs - 1).ToString(), pm.pum.instantSlots[pm.prm.bombSlotIndex].quantityText.text);
-        var bomb = UnityEngine.Object.FindObjectOfType<Bomb>();
-        Assert.Equal(new MapNode(4, 29), bomb.mapNode);
+        Assert.Equal(0, pm.prm.bombSlot.quantity);
+        Assert.Equal("0", pm.pum.instantSlots[pm.prm.bombSlotIndex].quantityText.text);
+        var placed = UnityEngine.Object.FindObjectsOfType<Bomb>();
+        Assert.Equal(2, placed.Length);
+        Assert.All(placed, b => Assert.Equal(new MapNode(4, 29), b.mapNode));
+        var bomb = placed[0];
         Press(KeyCode.LeftArrow);
         Assert.Equal(new MapNode(3, 29), p.mapNode);
         var near = Spawn(pm, 4, 27);
