@@ -102,6 +102,17 @@ public class CombatTests
         Assert.Equal(9f, pm.pum.equipSlots[0].durabilitySlider.value);
         Harness.Until(() => !p.isPlayerAttacking);
 
+        // a knock-back weapon (the data has none: the dagger made one) pushes the enemy it hits a cell away
+        ((WeaponModel)pm.prm.weaponSlot.itemData).isKnockBack = true;
+        var boss = Spawn(pm, 4, 28, "slime", "boss");
+        Swipe(Direction.Up);
+        UnityEngine.Random.InitState(1);
+        p.Attack();
+        Assert.Equal(6 - damage, boss.health);
+        Assert.Equal(new MapNode(4, 27), boss.mapNode);
+        Assert.Equal(8, pm.prm.weaponSlot.durability);
+        Harness.Until(() => !p.isPlayerAttacking);
+
         pm.prm.weaponSlot.durability = 1;
         Swipe(Direction.Right);
         p.Attack();
