@@ -43,8 +43,8 @@ namespace Zentabex
         public void Init()
         {
             Debug.Log("Quest Manager Init");
-            questList = new List<string> { "enemy", "coin", "tree", "rock", "box", "craft" };
-            questGoal = new Dictionary<string, int> { { "enemy", 10 }, { "coin", 10 }, { "tree", 5 }, { "rock", 5 }, { "box", 3 }, { "craft", 1 } };
+            questList = new List<string> { "enemy", "coin", "tree", "rock", "box", "craft", "stage", "shrine", "boss" };
+            questGoal = new Dictionary<string, int> { { "enemy", 10 }, { "coin", 10 }, { "tree", 5 }, { "rock", 5 }, { "box", 3 }, { "craft", 1 }, { "stage", 2 }, { "shrine", 2 }, { "boss", 1 } };
         }
 
         public void AssignNewQuest()
