@@ -70,6 +70,7 @@ public class StartupTests
         ScoreManager.Instance.SetBestScore(300);
         Boot(path);
         Assert.Equal((100, 300), (ScoreManager.Instance.GetCoinBalance(), ScoreManager.Instance.GetBestScore()));
+        Assert.Empty(EngineHost.Exceptions);
     }
 
     [Fact]
@@ -102,6 +103,7 @@ public class StartupTests
         Boot(path);
         SoundManager.Instance.Play("pop");
         Assert.Empty(SoundManager.Instance.audioSource.oneShots);
+        Assert.Empty(EngineHost.Exceptions);
     }
 
     [Fact]
