@@ -68,8 +68,10 @@ public class StartupTests
         ScoreManager.Instance.AddCoinToBalance(120);
         ScoreManager.Instance.RemoveCoinFromBalance(20);
         ScoreManager.Instance.SetBestScore(300);
-        Boot(path);
+        Harness.StartToMain(path);
         Assert.Equal((100, 300), (ScoreManager.Instance.GetCoinBalance(), ScoreManager.Instance.GetBestScore()));
+        var menu = Object.FindObjectOfType<MainUIManager>();
+        Assert.Equal(("100", "300"), (menu.coinText.text, menu.scoreLabel.text));
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -85,8 +87,9 @@ public class StartupTests
         LanguageManager.Instance.SetLanguageTypeToPref(LanguageType.korean);
         LanguageManager.Instance.AdjustLanguageType();
         Assert.Equal("[ko] Start", label.target.text);
-        Boot(path);
+        Harness.StartToMain(path);
         Assert.Equal("[ko] Best", LanguageManager.Instance.GetTranslate("ui_best"));
+        Assert.Equal("[ko] On", Object.FindObjectOfType<MainUIManager>().audioLabel.text);
         Assert.Empty(EngineHost.Exceptions);
     }
 
