@@ -182,4 +182,146 @@ public class PlayItemsTests
         Assert.Equal(pum.hearts.Count, FullHearts(pm));
         Assert.Empty(EngineHost.Exceptions);
     }
+
+    // A swing at what stands ahead: the swipe starts the attack, the clip's event calls Player.Attack.
+    static void Swing(PlayManager pm)
+    {
+        Act(pm, TouchInput.SwipeUp, 0.2f);
+        pm.prm.player.Attack();
+        EngineHost.Run(0.5f);
+    }
+
+    // The player set down on a cell as a knock-back sets it (map cells marked, Player.MovePlayer).
+    static void Place(PlayManager pm, int x, int y)
+    {
+        var p = pm.prm.player;
+        var to = new MapNode(x, y);
+        pm.mm.map.SetObjectData(p.mapNode, MapObjectType.empty);
+        pm.mm.map.SetObjectData(to, MapObjectType.player);
+        p.MovePlayer(p.mapNode, to, true, true);
+        EngineHost.Run(0.5f);
+    }
+
+    static string Said(MessageHUD hud) => hud.titleText.text + ": " + hud.messageText.text;
+
+    [Fact]
+    public void ThingsAnswerTheirTools()
+    {
+        var pm = Town();
+        var prm = pm.prm;
+        var p = prm.player;
+        var repo = RepositoryManager.Instance;
+        QuestManager.Instance.questId = "coin"; // TODO shrine once t3 lands
+        QuestManager.Instance.questValue = 0;
+
+        // a trap hits the player standing in its range once its delay has passed (its clip calls Trap.Attack)
+        var trap = Put<Trap>(pm, 4, 18, "trap_basic", type: MapObjectType.standable);
+        Act(pm, TouchInput.SwipeUp);
+        Assert.False(trap.animator.enabled);
+        EngineHost.Run(0.2f);
+        Assert.True(trap.animator.enabled);
+        int health = p.health;
+        trap.Attack();
+        Assert.Equal(health - 1, p.health);
+
+        // the pickaxe takes 2 from a tree, the axe doubles its efficiency of 2 and fells it; it drops its lumber
+        var tree = Put<Zentabex.Tree>(pm, 4, 17, "tree_field", "lumber", MapObjectType.nonstandable);
+        prm.GiveItemToPlayer(repo.toolDictionary["pickaxe_stone"], 10, 1);
+        Swing(pm);
+        Assert.Equal(1, tree.health);
+        prm.GiveItemToPlayer(repo.toolDictionary["axe_wooden"], 10, 1);
+        Swing(pm);
+        Assert.True(tree.dead);
+        tree.DestroyTree();
+        EngineHost.Step();
+        Assert.Equal("lumber", ItemAt(pm, new MapNode(4, 17)).itemId);
+        Assert.Equal(9, prm.toolSlot.durability);
+
+        // a pickaxe mines a rock to its contents; another tool gets only ore_stone
+        var rock = Put<Rock>(pm, 4, 16, "rock_stone", type: MapObjectType.nonstandable);
+        Act(pm, TouchInput.SwipeUp);
+        prm.GiveItemToPlayer(repo.toolDictionary["pickaxe_stone"], 10, 1);
+        Swing(pm);
+        Assert.True(rock == null);
+        Assert.Equal("gem", ItemAt(pm, new MapNode(4, 16)).itemId);
+        Act(pm, TouchInput.SwipeUp);
+        prm.GiveItemToPlayer(repo.toolDictionary["axe_wooden"], 10, 1);
+        rock = Put<Rock>(pm, 4, 15, "rock_stone", type: MapObjectType.nonstandable);
+        Swing(pm);
+        Assert.Equal(2, rock.health);
+        Swing(pm);
+        Assert.Equal("ore_stone", ItemAt(pm, new MapNode(4, 15)).itemId);
+        Act(pm, TouchInput.SwipeUp);
+        Assert.Equal(new[] { "lumber", "gem", "ore_stone" }, prm.materialSlots.Take(3).Select(m => m.itemId));
+
+        // a box too strong for the weapon says so; broken, it drops its contents
+        var box = Put<Box>(pm, 4, 14, "box_type1", "potion_hp", MapObjectType.nonstandable);
+        box.health = 5;
+        Swing(pm);
+        Assert.Equal("Too hard to break", p.messageHUD.messageText.text);
+        Assert.False(box.dead);
+        box.health = 1;
+        Swing(pm);
+        Assert.True(box == null);
+        Assert.Equal("potion_hp", ItemAt(pm, new MapNode(4, 14)).itemId);
+        Act(pm, TouchInput.SwipeUp);
+
+        // a chest opens, and its clip's end drops its contents
+        var chest = Put<Chest>(pm, 4, 13, "chest_wooden", "bow_wooden", MapObjectType.nonstandable);
+        Act(pm, TouchInput.SwipeUp);
+        Assert.Contains("open", chest.animator.triggers);
+        chest.DestroyChest();
+        EngineHost.Step();
+        Assert.Equal("bow_wooden", ItemAt(pm, new MapNode(4, 13)).itemId);
+        Act(pm, TouchInput.SwipeUp);
+        Assert.Equal("bow_wooden", prm.weaponSlot.itemId);
+
+        // a door opens and lets the player through
+        var door = Put<Door>(pm, 4, 12, "door_wooden", type: MapObjectType.nonstandable);
+        Act(pm, TouchInput.SwipeUp);
+        Assert.True(door.isOpen);
+        Act(pm, TouchInput.SwipeUp);
+        Assert.Equal(new MapNode(4, 12), p.mapNode);
+
+        // a shrine: 30 x difficulty score and the quest, once
+        Put<Shrine>(pm, 4, 11, "shrine", type: MapObjectType.nonstandable);
+        int score = ScoreManager.Instance.GetScore();
+        Act(pm, TouchInput.SwipeUp);
+        Act(pm, TouchInput.SwipeUp);
+        Assert.Equal(score + 30, ScoreManager.Instance.GetScore());
+        Assert.Equal((score + 30).ToString(), pm.pum.scoreText.text);
+        //Assert.Equal(1, QuestManager.Instance.questValue);
+
+        // the town's sign, its NPCs
+        Place(pm, 6, 13);
+        Act(pm, TouchInput.SwipeUp);
+        var sign = UnityEngine.Object.FindObjectOfType<Sign>();
+        Assert.Equal("Sign: Swipe to move, bump to act", Said(sign.messageHUD));
+
+        var npcs = UnityEngine.Object.FindObjectsOfType<NPC>().ToDictionary(n => n.npcType);
+        Place(pm, 8, 16);
+        int potions = prm.potionSlot.quantity;
+        Act(pm, TouchInput.SwipeUp);
+        Act(pm, TouchInput.SwipeUp);
+        Assert.Equal(potions + 1, prm.potionSlot.quantity);
+        Assert.Equal("Elder: Good luck", Said(npcs[NPCType.Elderman].messageHUD));
+        Place(pm, 1, 13);
+        Act(pm, TouchInput.SwipeUp);
+        Assert.Equal("Villager: The boss waits beyond the gate", Said(npcs[NPCType.Talker].messageHUD));
+
+        // the blacksmith repairs for coins (1 a tenth of durability missing)
+        Place(pm, 1, 16);
+        prm.RepairEquipment();
+        int full = prm.weaponSlot.itemData.stats.durability;
+        prm.weaponSlot.durability = full / 2;
+        ScoreManager.Instance.ResetCoin();
+        Act(pm, TouchInput.SwipeUp);
+        Assert.Equal("Alec: You need more coins", Said(npcs[NPCType.BlackSmith].messageHUD));
+        Assert.True(pm.pum.adAndCoinButton.gameObject.activeSelf);
+        ScoreManager.Instance.AddCoinToBalance(8);
+        Act(pm, TouchInput.SwipeUp);
+        Assert.Equal("Alec: Repaired for 5 coins", Said(npcs[NPCType.BlackSmith].messageHUD));
+        Assert.Equal((full, "3"), (prm.weaponSlot.durability, pm.pum.coinText.text));
+        Assert.Empty(EngineHost.Exceptions);
+    }
 }
