@@ -324,4 +324,108 @@ public class PlayItemsTests
         Assert.Equal((full, "3"), (prm.weaponSlot.durability, pm.pum.coinText.text));
         Assert.Empty(EngineHost.Exceptions);
     }
+
+    // Onto the stage's "clear" event, from the cell below it.
+    static void StepOnClear(PlayManager pm)
+    {
+        Place(pm, 4, 3);
+        Act(pm, TouchInput.SwipeUp);
+    }
+
+    [Fact]
+    public void StagesLeadThroughTheTownToTheEnd()
+    {
+        var pm = Enter(1);
+        var prm = pm.prm;
+        prm.GiveItemToPlayer(RepositoryManager.Instance.materialDictionary["gem"], 0, 2);
+        prm.player.health = 3;
+        StepOnClear(pm);
+        Assert.True(pm.clearEvent);
+        var town = Loaded(pm);
+        Assert.Equal((-1, 2), (GameManager.Instance.currentStageNumber, GameManager.Instance.nextBattleStageNumber));
+        Assert.Equal(StageType.town, town.currentStageData.stageType);
+        Assert.Equal((3, 6), (town.prm.player.health, town.prm.player.startingHealth));
+        Assert.Equal(("dagger_wooden", "axe_wooden", "gem", 2), (town.prm.weaponSlot.itemId, town.prm.toolSlot.itemId, town.prm.materialSlots[0].itemId, town.prm.materialSlots[0].quantity));
+        Assert.Equal("2", town.pum.materialSlots[0].quantityText.text);
+
+        StepOnClear(town);
+        var boss = Loaded(town);
+        Assert.Equal(2, boss.currentStageData.stageNumber);
+        Assert.Equal((3, "gem"), (boss.prm.player.health, boss.prm.materialSlots[0].itemId));
+
+        // the gate answers until the boss is dead
+        Place(boss, 4, 5);
+        Act(boss, TouchInput.SwipeUp);
+        var gate = boss.om.gateList.Single();
+        Assert.Equal("defeat boss enemy to open the door", gate.messageHUD.messageText.text);
+        Assert.Equal(new MapNode(4, 5), boss.prm.player.mapNode);
+        var golem = boss.em.spawnedEnemyList.Single(e => e.isBoss);
+        golem.TakeDamage(golem.health, Direction.Up, false, "Player");
+        Assert.True(gate.isOpen);
+        Act(boss, TouchInput.SwipeUp);
+        Act(boss, TouchInput.SwipeUp);
+        Act(boss, TouchInput.SwipeUp);
+        Assert.Equal(new MapNode(4, 2), boss.prm.player.mapNode);
+
+        // the last stage (next 0) ends the game
+        Assert.True(boss.isStageCleared);
+        var social = (UnityEngine.SocialPlatforms.Local)Social.Active;
+        Assert.Contains(("ACHIEVEMENT_ID_CLEAR_DIFFICULTY_1", 100.0), social.reportedProgress);
+        Assert.Equal(2, RepositoryManager.Instance.GetStageHistory(1));
+        Assert.Contains("cleargame", boss.pum.deadPanelAnimator.triggers);
+        Assert.EndsWith("Stage 2\n<color=red>Game clear</color>", boss.pum.resultLabel.text);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void TutorialEventsAndSkip()
+    {
+        var pm = Enter(-100);
+        var pum = pm.pum;
+        Assert.True(pum.skipTutorialPanel.gameObject.activeSelf);
+        foreach (var input in new[] { TouchInput.SwipeUp, TouchInput.SwipeUp, TouchInput.SwipeUp, TouchInput.SwipeRight, TouchInput.SwipeRight })
+            Act(pm, input);
+        Assert.Equal(new[] { "tap", "swiperight", "swipeleft" }, pum.helpAnimator.triggers);
+        foreach (var input in new[] { TouchInput.SwipeLeft, TouchInput.SwipeLeft, TouchInput.SwipeUp, TouchInput.SwipeUp })
+            Act(pm, input);
+        Assert.True(pum.isCraftEventOccur);
+        Assert.Equal(0, GameManager.Instance.GetTutorialStatus());
+        Act(pm, TouchInput.SwipeUp);
+        Act(pm, TouchInput.SwipeUp);
+        Assert.Equal(1, GameManager.Instance.GetTutorialStatus());
+
+        pum.skipTutorialButton.onClick.Invoke();
+        var stage = Loaded(pm);
+        Assert.Equal(1, stage.currentStageData.stageNumber);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void PauseResumeAndGiveUp()
+    {
+        var pm = Enter(1);
+        var pum = pm.pum;
+        pum.pauseButton.onClick.Invoke();
+        Assert.True(pm.isPaused && !pm.isGamePlaying);
+        Assert.Contains("fadein", pum.pauseAnimator.triggers);
+        float t = Time.time;
+        EngineHost.Run(1f);
+        Assert.Equal(t, Time.time);
+
+        pum.resumeButton.onClick.Invoke();
+        Assert.Contains("fadeout", pum.pauseAnimator.triggers);
+        Object.FindObjectOfType<PausePanel>().OnPausePanelFadeOut();
+        Assert.True(!pm.isPaused && pm.isGamePlaying);
+        EngineHost.Run(1f);
+        Assert.True(Time.time > t);
+
+        pum.pauseButton.onClick.Invoke();
+        pum.giveUpOnPauseButton.onClick.Invoke();
+        Assert.Equal(1f, Time.timeScale);
+        Harness.Until(() => SceneManager.GetActiveScene().name == "main");
+        EngineHost.Run(0.5f);
+        Assert.Equal(1, SaveManager.Instance.Load().stageNumber);
+        Assert.True(Object.FindObjectOfType<MainUIManager>().continuePanel.activeSelf);
+        Assert.Empty(EngineHost.Exceptions);
+    }
 }
