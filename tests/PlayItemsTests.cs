@@ -360,7 +360,7 @@ public class PlayItemsTests
         Assert.Equal("defeat boss enemy to open the door", gate.messageHUD.messageText.text);
         Assert.Equal(new MapNode(4, 5), boss.prm.player.mapNode);
         var golem = boss.em.spawnedEnemyList.Single(e => e.isBoss);
-        golem.TakeDamage(golem.health, Direction.Up, false, "Player");
+        while (!golem.dead) golem.TakeDamage(golem.health, Direction.Up, false, "Player"); // its defense blocks 2 in 100
         Assert.True(gate.isOpen);
         Act(boss, TouchInput.SwipeUp);
         Act(boss, TouchInput.SwipeUp);
@@ -426,6 +426,73 @@ public class PlayItemsTests
         EngineHost.Run(0.5f);
         Assert.Equal(1, SaveManager.Instance.Load().stageNumber);
         Assert.True(Object.FindObjectOfType<MainUIManager>().continuePanel.activeSelf);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // What the run holds, as text: things and items on the map, enemies, slots.
+    static string[] Snapshot(PlayManager pm)
+    {
+        var prm = pm.prm;
+        var objects = pm.om.spawnedObjectDic.Values.SelectMany(c => c.Values).SelectMany(l => l).Select(g =>
+        {
+            var e = g.GetComponent<Entity>();
+            var i = g.GetComponent<FieldItem>();
+            int n = g.GetComponent<Zentabex.Tree>()?.health ?? g.GetComponent<Rock>()?.health ?? i?.durability ?? 0;
+            return $"{g.GetComponent<FieldThing>()?.thingId ?? i.itemId} {e.mapNode.x},{e.mapNode.y} {n} {i?.quantity}";
+        });
+        var enemies = pm.em.spawnedEnemyList.Select(e => $"{e.data.enemyId} {e.mapNode.x},{e.mapNode.y} {e.health} {e.isBoss}");
+        var slots = prm.equipmentSlots.Concat(prm.materialSlots).Concat(prm.instantSlots).Select(sl => $"{sl.itemId} {sl.durability} {sl.quantity} {sl.isLocked}");
+        var p = prm.player;
+        var run = new[] { $"{GameManager.Instance.currentStageNumber} {p.mapNode.x},{p.mapNode.y} {p.health}/{p.startingHealth}",
+            $"{QuestManager.Instance.questId} {QuestManager.Instance.questValue} {ScoreManager.Instance.GetScore()} {pm.pum.scoreText.text} {pm.pum.questValue.text}" };
+        return objects.Concat(enemies).OrderBy(t => t).Concat(slots).Concat(run).ToArray();
+    }
+
+    [Fact]
+    public void ContinueRestoresTheRun()
+    {
+        var pm = Enter(1);
+        var prm = pm.prm;
+        var repo = RepositoryManager.Instance;
+        QuestManager.Instance.questId = "tree";
+        QuestManager.Instance.questValue = 0;
+        var trees = Object.FindObjectsOfType<Zentabex.Tree>();
+        trees[0].TakeDamage(99, Direction.Up, false, "Player");
+        trees[1].TakeDamage(1, Direction.Up, false, "Player");
+        EngineHost.Step();
+        trees[0].DestroyTree();
+        Object.FindObjectsOfType<Rock>()[0].TakeDamage(1, Direction.Up, false, "Player");
+        var slime = pm.em.spawnedEnemyList.First(e => !e.isBoss);
+        slime.TakeDamage(1, Direction.Up, false, "Player");
+        Object.FindObjectOfType<Shrine>().Interaction(true);
+        prm.GiveItemToPlayer(repo.materialDictionary["gem"], 0, 2);
+        prm.GiveItemToPlayer(repo.itemDictionary["heart"], 0, 1);
+        prm.GiveItemToPlayer(repo.toolDictionary["pickaxe_stone"], 7, 1);
+        prm.weaponSlot.isLocked = true;
+        prm.player.health = 5;
+        Act(pm, TouchInput.SwipeUp);
+        var terrain = (int[,])pm.mm.map.terrain.Clone();
+
+        pm.pum.pauseButton.onClick.Invoke();
+        var objects = (int[,])pm.mm.map.objects.Clone();
+        var before = Snapshot(pm);
+        pm.pum.giveUpOnPauseButton.onClick.Invoke();
+        Harness.Until(() => SceneManager.GetActiveScene().name == "main");
+        EngineHost.Run(0.5f);
+        Object.FindObjectOfType<MainUIManager>().continueButton.onClick.Invoke();
+        Harness.Until(() => SceneManager.GetActiveScene().name == "play" && Pm.isGamePlaying);
+        pm = Pm;
+        pm.pum.pauseButton.onClick.Invoke(); // held still while the scene starts
+        EngineHost.Step();
+        Assert.Equal(terrain, pm.mm.map.terrain);
+        Assert.Equal(objects, pm.mm.map.objects);
+        Assert.Equal(before, Snapshot(pm));
+        // what was destroyed stays gone, what was hurt keeps its health
+        MapNode felled = trees[0].mapNode, hurt = trees[1].mapNode;
+        Assert.Contains($"lumber {felled.x},{felled.y} 0 1", before);
+        Assert.DoesNotContain(before, t => t.StartsWith($"tree_field {felled.x},{felled.y}"));
+        Assert.Contains($"tree_field {hurt.x},{hurt.y} 2 ", before);
+        Assert.Contains($"slime {slime.mapNode.x},{slime.mapNode.y} 1 False", before);
         Assert.Empty(EngineHost.Exceptions);
     }
 }
