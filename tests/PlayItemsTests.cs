@@ -495,4 +495,131 @@ public class PlayItemsTests
         Assert.Contains($"slime {slime.mapNode.x},{slime.mapNode.y} 1 False", before);
         Assert.Empty(EngineHost.Exceptions);
     }
+
+    static string Price(int price, bool enough) => $"<color={(enough ? "#0f0" : "#f00")}><size=30>{price} Coin</size></color>";
+
+    [Fact]
+    public void TownCraftSpotsSellForCoins()
+    {
+        var pm = Town();
+        var prm = pm.prm;
+        var pum = pm.pum;
+        var spots = Object.FindObjectsOfType<FieldItem>().Where(i => i.isCraftItem).ToDictionary(i => i.itemType);
+        var armor = spots[ItemType.armor];
+        Assert.Equal(("armor_leather", 3, 17), (armor.itemId, armor.mapNode.x, armor.mapNode.y));
+        Assert.Equal(Price(15, false), armor.messageHUD.titleText.text);
+
+        // too few coins: pushed back, told so, offered coins for an ad (for 5 seconds)
+        Place(pm, 3, 18);
+        Act(pm, TouchInput.SwipeUp);
+        Assert.Equal(new MapNode(3, 18), prm.player.mapNode);
+        Assert.Equal("Not enough coins", prm.player.messageHUD.messageText.text);
+        Assert.Equal(ItemType.none, prm.armorSlot.itemType);
+        Assert.True(pum.adAndCoinWrapper.activeSelf);
+        EngineHost.Run(5f);
+        Assert.False(pum.adAndCoinWrapper.activeSelf);
+
+        prm.AddCoin(20);
+        Act(pm, TouchInput.SwipeUp);
+        Assert.Equal(new MapNode(3, 17), prm.player.mapNode);
+        Assert.Equal(("armor_leather", 10), (prm.armorSlot.itemId, prm.armorSlot.durability));
+        Assert.Equal((5, "5"), (ScoreManager.Instance.GetCoinBalance(), pum.coinText.text));
+        Assert.True(armor == null);
+        Assert.Equal(Price(15, false), spots[ItemType.shield].messageHUD.titleText.text);
+        Assert.Equal(Price(5, true), spots[ItemType.potion].messageHUD.titleText.text);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void CraftPanelCraftsFromMaterials()
+    {
+        var pm = Town();
+        var prm = pm.prm;
+        var pum = pm.pum;
+        var panel = pum.craftPanel;
+        var repo = RepositoryManager.Instance;
+        QuestManager.Instance.questId = "craft";
+        QuestManager.Instance.questValue = 0;
+        prm.GiveItemToPlayer(repo.materialDictionary["lumber"], 0, 3);
+        prm.GiveItemToPlayer(repo.materialDictionary["ore_stone"], 0, 1);
+        int score = ScoreManager.Instance.GetScore();
+
+        pum.craftPanelOpenButton.onClick.Invoke();
+        EngineHost.Step();
+        Assert.True(pum.isCraftPanelOpend);
+        Assert.Contains("fadein", panel.animator.triggers);
+        CraftSlotScript[] Slots(Transform c) => c.Cast<Transform>().Select(t => t.GetComponent<CraftSlotScript>()).ToArray();
+        Assert.Equal(new[] { "dagger_wooden", "bow_wooden" }, Slots(panel.weaponItemContainer).Select(c => c.itemData.itemId));
+        Assert.Equal(new[] { "potion_hp", "bomb" }, Slots(panel.potionItemContainer).Select(c => c.itemData.itemId));
+        Assert.Equal("Wooden dagger", panel.infoTitle.text);
+        Assert.True(panel.craftButton.interactable);
+
+        var pickaxe = Slots(panel.toolItemContainer).Single(c => c.itemData.itemId == "pickaxe_stone");
+        pickaxe.button.onClick.Invoke();
+        EngineHost.Step();
+        Assert.Equal("Stone pickaxe", panel.infoTitle.text);
+        Assert.Equal(new[] { "<color=#92CE3E>3</color>/1", "<color=#92CE3E>1</color>/1" },
+            panel.materialContainer.Cast<Transform>().Select(t => t.GetComponent<MaterialRequireScript>().quantity.text));
+        panel.craftButton.onClick.Invoke();
+        EngineHost.Step();
+        Assert.Equal(("pickaxe_stone", 10), (prm.toolSlot.itemId, prm.toolSlot.durability));
+        Assert.Equal((2, ItemType.none), (prm.GetMaterialQuantity("lumber"), prm.materialSlots[1].itemType));
+        Assert.Equal(("axe_wooden", 10), (ItemAt(pm, prm.player.mapNode).itemId, ItemAt(pm, prm.player.mapNode).durability));
+        Assert.Equal(score + 10 + 100, ScoreManager.Instance.GetScore());
+        Assert.Equal(10, ScoreManager.Instance.scoreData.craftScore);
+        Assert.False(panel.craftButton.interactable);
+
+        panel.craftPanelCloseButton.onClick.Invoke();
+        Assert.False(pum.isCraftPanelOpend);
+        Assert.Contains("fadeout", panel.animator.triggers);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void QuestsCountCompleteAndFollow()
+    {
+        var pm = Town();
+        var qm = QuestManager.Instance;
+        var pum = pm.pum;
+        qm.questId = "box";
+        qm.questValue = 0;
+        int score = ScoreManager.Instance.GetScore();
+        qm.AddQuestValue("tree");
+        qm.AddQuestValue("box");
+        Assert.Equal(("1/3", 1f), (pum.questValue.text, pum.questSlider.value));
+        qm.AddQuestValue("box");
+        qm.AddQuestValue("box");
+        Assert.Equal("3/3", pum.questValue.text);
+        Assert.Equal(score + 100, ScoreManager.Instance.GetScore());
+        Assert.Equal((100, (score + 100).ToString()), (ScoreManager.Instance.scoreData.questScore, pum.scoreText.text));
+        Assert.Equal(0, qm.questValue);
+        EngineHost.Run(3.1f);
+        Assert.Equal(string.Format(LanguageManager.Instance.GetTranslate("quest_" + qm.questId), qm.questGoal[qm.questId]), pum.questDesc.text);
+        Assert.Equal("0/" + qm.questGoal[qm.questId], pum.questValue.text);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void RunCoinsDoubleOnceAndAdGivesHundred()
+    {
+        var pm = Enter(1);
+        var pum = pm.pum;
+        var sm = ScoreManager.Instance;
+        for (int i = 0; i < 3; i++) pm.prm.GiveItemToPlayer(RepositoryManager.Instance.itemDictionary["coin_yellow"], 0, 1);
+        pm.prm.player.TakeDamage(99, Direction.Up, false, "slime");
+        Assert.Contains("fall", pum.deadPanelAnimator.triggers);
+        pum.gameOverButton.onClick.Invoke();
+        Assert.Contains("gameover", pum.deadPanelAnimator.triggers);
+        Assert.Equal(("3", true), (pum.coinScore.text, pum.doubleCoinButton.interactable));
+
+        pum.doubleCoinButton.onClick.Invoke();
+        Assert.Equal((6, "6"), (sm.GetCoinBalance(), pum.coinText.text));
+        Assert.Equal("<color=red>3+3</color>", pum.coinScore.text);
+        Assert.False(pum.doubleCoinButton.interactable);
+
+        pum.adAndCoinButton.onClick.Invoke();
+        Assert.Equal((106, "106"), (sm.GetCoinBalance(), pum.coinText.text));
+        Assert.False(pum.adAndCoinButton.gameObject.activeSelf);
+        Assert.Empty(EngineHost.Exceptions);
+    }
 }
