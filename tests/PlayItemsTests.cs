@@ -353,28 +353,45 @@ public class PlayItemsTests
         Assert.Equal(2, boss.currentStageData.stageNumber);
         Assert.Equal((3, "gem"), (boss.prm.player.health, boss.prm.materialSlots[0].itemId));
 
-        // the gate answers until the boss is dead
-        Place(boss, 4, 5);
-        Act(boss, TouchInput.SwipeUp);
-        var gate = boss.om.gateList.Single();
-        Assert.Equal("defeat boss enemy to open the door", gate.messageHUD.messageText.text);
-        Assert.Equal(new MapNode(4, 5), boss.prm.player.mapNode);
-        var golem = boss.em.spawnedEnemyList.Single(e => e.isBoss);
-        while (!golem.dead) golem.TakeDamage(golem.health, Direction.Up, false, "Player"); // its defense blocks 2 in 100
-        Assert.True(gate.isOpen);
-        Act(boss, TouchInput.SwipeUp);
-        Act(boss, TouchInput.SwipeUp);
-        Act(boss, TouchInput.SwipeUp);
-        Assert.Equal(new MapNode(4, 2), boss.prm.player.mapNode);
+        BeatBoss(boss);
 
-        // the last stage (next 0) ends the game
-        Assert.True(boss.isStageCleared);
+        // the last stage (next 0) ends the game, and the main menu then offers nightmare
         var social = (UnityEngine.SocialPlatforms.Local)Social.Active;
         Assert.Contains(("ACHIEVEMENT_ID_CLEAR_DIFFICULTY_1", 100.0), social.reportedProgress);
         Assert.Equal(2, RepositoryManager.Instance.GetStageHistory(1));
         Assert.Contains("cleargame", boss.pum.deadPanelAnimator.triggers);
         Assert.EndsWith("Stage 2\n<color=red>Game clear</color>", boss.pum.resultLabel.text);
+        boss.pum.mainButton.onClick.Invoke();
+        Harness.Until(() => SceneManager.GetActiveScene().name == "main");
+        EngineHost.Run(0.5f);
+        var stages = Object.FindObjectOfType<StagePanel>();
+        Assert.Equal((true, false), (stages.nightmareButton.interactable, stages.hellButton.interactable));
+
+        // cleared on nightmare, it offers hell
+        GameManager.Instance.SetGameDifficulty(GameDifficulty.nightmare);
+        var main = Object.FindObjectOfType<MainManager>();
+        main.startStageNumber = 2;
+        main.PrepareStartGame();
+        BeatBoss(Loaded(null));
+        Assert.Contains(("ACHIEVEMENT_ID_CLEAR_DIFFICULTY_2", 100.0), social.reportedProgress);
+        Assert.Equal(3, RepositoryManager.Instance.GetStageHistory(1));
         Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // The boss stage's gate answers until the boss is dead; beyond it, the "clear" event.
+    static void BeatBoss(PlayManager pm)
+    {
+        Place(pm, 4, 5);
+        Act(pm, TouchInput.SwipeUp);
+        var gate = pm.om.gateList.Single();
+        Assert.Equal("defeat boss enemy to open the door", gate.messageHUD.messageText.text);
+        Assert.Equal(new MapNode(4, 5), pm.prm.player.mapNode);
+        var golem = pm.em.spawnedEnemyList.Single(e => e.isBoss);
+        while (!golem.dead) golem.TakeDamage(golem.health, Direction.Up, false, "Player"); // its defense blocks 2 in 100
+        Assert.True(gate.isOpen);
+        for (int i = 0; i < 3; i++) Act(pm, TouchInput.SwipeUp);
+        Assert.Equal(new MapNode(4, 2), pm.prm.player.mapNode);
+        Assert.True(pm.isStageCleared);
     }
 
     [Fact]
