@@ -10,7 +10,7 @@ public class PlayItemsTests
 {
     static PlayManager Pm => GameObject.FindGameObjectWithTag("PlayManager").GetComponent<PlayManager>();
 
-    // From the main menu into a stage as the start button does, with a dagger and an axe to start with.
+    // From the main menu into a stage as the start button does, with a dagger, an axe, 2 potions and 2 bombs to start with.
     static PlayManager Enter(int stage, string dataPath = null)
     {
         Harness.StartToMain(dataPath);
@@ -19,6 +19,7 @@ public class PlayItemsTests
         gm.SetTutorialStatus(stage == -100 ? 0 : 1);
         gm.startWeaponId = "dagger_wooden";
         gm.startToolId = "axe_wooden";
+        gm.startPotionQuantity = gm.startBombQuantity = 2;
         var main = Object.FindObjectOfType<MainManager>();
         main.startStageNumber = stage;
         main.PrepareStartGame();
@@ -460,7 +461,7 @@ public class PlayItemsTests
         var enemies = pm.em.spawnedEnemyList.Select(e => $"{e.data.enemyId} {e.mapNode.x},{e.mapNode.y} {e.health} {e.isBoss}");
         var slots = prm.equipmentSlots.Concat(prm.materialSlots).Concat(prm.instantSlots).Select(sl => $"{sl.itemId} {sl.durability} {sl.quantity} {sl.isLocked}");
         var p = prm.player;
-        var run = new[] { $"{GameManager.Instance.currentStageNumber} {p.mapNode.x},{p.mapNode.y} {p.health}/{p.startingHealth}",
+        var run = new[] { $"{GameManager.Instance.currentStageNumber} {p.mapNode.x},{p.mapNode.y} {p.health}/{p.startingHealth} {pm.pum.hearts.Count}",
             $"{QuestManager.Instance.questId} {QuestManager.Instance.questValue} {ScoreManager.Instance.GetScore()} {pm.pum.scoreText.text} {pm.pum.questValue.text}" };
         return objects.Concat(enemies).OrderBy(t => t).Concat(slots).Concat(run).ToArray();
     }
@@ -479,8 +480,8 @@ public class PlayItemsTests
         EngineHost.Step();
         trees[0].DestroyTree();
         Object.FindObjectsOfType<Rock>()[0].TakeDamage(1, Direction.Up, false, "Player");
-        var slime = pm.em.spawnedEnemyList.First(e => !e.isBoss);
-        slime.TakeDamage(1, Direction.Up, false, "Player");
+        var enemy = pm.em.spawnedEnemyList.First(e => !e.isBoss);
+        enemy.TakeDamage(1, Direction.Up, false, "Player");
         Object.FindObjectOfType<Shrine>().Interaction(true);
         prm.GiveItemToPlayer(repo.materialDictionary["gem"], 0, 2);
         prm.GiveItemToPlayer(repo.itemDictionary["heart"], 0, 1);
@@ -509,7 +510,7 @@ public class PlayItemsTests
         Assert.Contains($"lumber {felled.x},{felled.y} 0 1", before);
         Assert.DoesNotContain(before, t => t.StartsWith($"tree_field {felled.x},{felled.y}"));
         Assert.Contains($"tree_field {hurt.x},{hurt.y} 2 ", before);
-        Assert.Contains($"slime {slime.mapNode.x},{slime.mapNode.y} 1 False", before);
+        Assert.Contains($"{enemy.data.enemyId} {enemy.mapNode.x},{enemy.mapNode.y} 1 False", before);
         Assert.Empty(EngineHost.Exceptions);
     }
 
