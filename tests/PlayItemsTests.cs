@@ -82,6 +82,8 @@ public class PlayItemsTests
         Assert.Equal(("armor_leather", 10), (prm.armorSlot.itemId, prm.armorSlot.durability));
         Assert.Null(ItemAt(pm, p.mapNode));
         Assert.True(pm.pum.equipSlots[prm.armorSlotIndex].itemImage.enabled);
+        Assert.True(RepositoryManager.Instance.GetPlayerItemFound("armor_leather")); // found the first time: unlocked
+        Assert.Equal("Leather armor unlocked", pm.pum.unlockMessage.text);
 
         // a new weapon: the dagger worn so far drops on the cell, with its durability
         prm.weaponSlot.durability = 7;
