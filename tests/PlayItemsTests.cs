@@ -60,8 +60,6 @@ public class PlayItemsTests
     static FieldItem ItemAt(PlayManager pm, MapNode node) =>
         pm.om.GetObjectsFromDic(node)?.Select(g => g.GetComponent<FieldItem>()).FirstOrDefault(i => i != null);
 
-    static MapNode Ahead(PlayManager pm, int dy = 1) => new MapNode(pm.prm.player.mapNode.x, pm.prm.player.mapNode.y - dy);
-
     [Fact]
     public void SteppingOnItemsPicksThemUp()
     {
