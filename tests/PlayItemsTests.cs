@@ -212,7 +212,7 @@ public class PlayItemsTests
         var prm = pm.prm;
         var p = prm.player;
         var repo = RepositoryManager.Instance;
-        QuestManager.Instance.questId = "coin"; // TODO shrine once t3 lands
+        QuestManager.Instance.questId = "shrine";
         QuestManager.Instance.questValue = 0;
 
         // a trap hits the player standing in its range once its delay has passed (its clip calls Trap.Attack)
@@ -291,7 +291,7 @@ public class PlayItemsTests
         Act(pm, TouchInput.SwipeUp);
         Assert.Equal(score + 30, ScoreManager.Instance.GetScore());
         Assert.Equal((score + 30).ToString(), pm.pum.scoreText.text);
-        //Assert.Equal(1, QuestManager.Instance.questValue);
+        Assert.Equal((1, "1/2"), (QuestManager.Instance.questValue, pm.pum.questValue.text));
 
         // the town's sign, its NPCs
         Place(pm, 6, 13);
