@@ -60,8 +60,6 @@ public class PlayItemsTests
     static FieldItem ItemAt(PlayManager pm, MapNode node) =>
         pm.om.GetObjectsFromDic(node)?.Select(g => g.GetComponent<FieldItem>()).FirstOrDefault(i => i != null);
 
-    static MapNode Ahead(PlayManager pm, int dy = 1) => new MapNode(pm.prm.player.mapNode.x, pm.prm.player.mapNode.y - dy);
-
     [Fact]
     public void SteppingOnItemsPicksThemUp()
     {
@@ -82,6 +80,8 @@ public class PlayItemsTests
         Assert.Equal(("armor_leather", 10), (prm.armorSlot.itemId, prm.armorSlot.durability));
         Assert.Null(ItemAt(pm, p.mapNode));
         Assert.True(pm.pum.equipSlots[prm.armorSlotIndex].itemImage.enabled);
+        Assert.True(RepositoryManager.Instance.GetPlayerItemFound("armor_leather")); // found the first time: unlocked
+        Assert.Equal("Leather armor unlocked", pm.pum.unlockMessage.text);
 
         // a new weapon: the dagger worn so far drops on the cell, with its durability
         prm.weaponSlot.durability = 7;
@@ -212,7 +212,7 @@ public class PlayItemsTests
         var prm = pm.prm;
         var p = prm.player;
         var repo = RepositoryManager.Instance;
-        QuestManager.Instance.questId = "coin"; // TODO shrine once t3 lands
+        QuestManager.Instance.questId = "shrine";
         QuestManager.Instance.questValue = 0;
 
         // a trap hits the player standing in its range once its delay has passed (its clip calls Trap.Attack)
@@ -291,7 +291,7 @@ public class PlayItemsTests
         Act(pm, TouchInput.SwipeUp);
         Assert.Equal(score + 30, ScoreManager.Instance.GetScore());
         Assert.Equal((score + 30).ToString(), pm.pum.scoreText.text);
-        //Assert.Equal(1, QuestManager.Instance.questValue);
+        Assert.Equal((1, "1/2"), (QuestManager.Instance.questValue, pm.pum.questValue.text));
 
         // the town's sign, its NPCs
         Place(pm, 6, 13);
