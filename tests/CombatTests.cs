@@ -172,6 +172,43 @@ public class CombatTests
         Assert.Equal(3, p.remainProjectile);
         Assert.Equal(3, hud.projectileSlots.Count(s => s.projectileImage.color.Equals(s.activeColor)));
         Assert.Equal(5, pm.prm.weaponSlot.durability);
+
+        // the crossbow shoots its own projectile (the bolt) from its own capacity
+        pm.prm.GiveItemToPlayer(RepositoryManager.Instance.weaponDictionary["crossbow_wooden"], 8, 1);
+        Assert.Equal(2, hud.projectileSlots.Count);
+        Swipe(Direction.Up);
+        p.Attack();
+        var bolt = UnityEngine.Object.FindObjectsOfType<Projectile>().Single();
+        Assert.Equal(("bolt(Clone)", 5), (bolt.name, bolt.range));
+        Assert.Equal((1, 1), (p.remainProjectile, hud.projectileSlots.Count(s => s.projectileImage.color.Equals(s.activeColor))));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void ShotgunShotDamagesItsGridAndReloads()
+    {
+        var pm = Enter();
+        var p = pm.prm.player;
+        pm.prm.GiveItemToPlayer(RepositoryManager.Instance.weaponDictionary["shotgun_iron"], 8, 1);
+        Assert.Equal(2, p.capacityHUD.projectileSlots.Count);
+        // in the grid (a cell, then 3 and 5 wide rows ahead): (4,27), (2,26); beside or beyond it: (6,27), (4,25)
+        var golems = new[] { (4, 27), (2, 26), (6, 27), (4, 25) }.Select(c => Spawn(pm, c.Item1, c.Item2, "golem")).ToArray();
+        foreach (var g in golems) (g.data.movementType, g.data.defense) = (EnemyMovementType.hold, 0);
+        Swipe(Direction.Up);
+        Assert.Contains("attack_bow", p.animator.triggers);
+        UnityEngine.Random.InitState(1);
+        p.Attack();
+        int damage = Said(T("ui_critical")) ? 4 : 3;
+        Assert.Equal(new[] { 6 - damage, 6 - damage, 6, 6 }, golems.Select(g => g.health));
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<Projectile>());
+        Assert.Equal((1, 7), (p.remainProjectile, pm.prm.weaponSlot.durability));
+        Harness.Until(() => !p.isPlayerAttacking);
+        Swipe(Direction.Up);
+        p.Attack();
+        Assert.True(p.isProjectileReloading);
+        Assert.Contains(SoundManager.Instance.audioSource.oneShots, c => c.name == "reload_shotgun");
+        EngineHost.Run(3.1f);
+        Assert.Equal((2, false), (p.remainProjectile, p.isProjectileReloading));
         Assert.Empty(EngineHost.Exceptions);
     }
 

@@ -149,7 +149,7 @@ public class MainMenuTests
         Assert.Contains("fadein", ui.upgradePanelAnimator.triggers);
         Assert.False(ui.coinWithAdButton.gameObject.activeSelf);
         UpgradeSlotScript[] Slots(Transform t) => t.Cast<Transform>().Select(s => s.GetComponent<UpgradeSlotScript>()).ToArray();
-        Assert.Equal(new[] { "dagger_wooden", "bow_wooden" }, Slots(up.weaponItemContainer).Select(s => s.itemData.itemId));
+        Assert.Equal(new[] { "dagger_wooden", "bow_wooden", "crossbow_wooden", "shotgun_iron" }, Slots(up.weaponItemContainer).Select(s => s.itemData.itemId));
         Assert.Equal(new[] { "axe_wooden", "pickaxe_stone" }, Slots(up.toolItemContainer).Select(s => s.itemData.itemId));
         Assert.Single(Slots(up.armorItemContainer));
         Assert.Single(Slots(up.shieldItemContainer));

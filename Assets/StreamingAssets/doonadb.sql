@@ -34,6 +34,8 @@ INSERT INTO item VALUES
 ('head','helmet','normal',-1,'Head','','head',1,0,-1,-1,0,1,1,'','','','',0,0,0,0,0,0),
 ('dagger_wooden','weapon','normal',1,'Wooden dagger','','dagger_wooden',1,0,1,10,10,5,10,'','','','dagger',0,0,0,0,0,0),
 ('bow_wooden','weapon','rare',2,'Wooden bow','','bow_wooden',1,0,1,10,20,2,8,'','','','bow',0,0,1,0,3,4),
+('crossbow_wooden','weapon','rare',3,'Wooden crossbow','','crossbow_wooden',1,0,6,10,30,2,8,'','','','crossbow',0,0,1,0,2,5),
+('shotgun_iron','weapon','unique',4,'Iron shotgun','','shotgun_iron',1,0,6,10,40,2,8,'','','','shotgun',1,0,1,0,2,3),
 ('axe_wooden','tool','normal',1,'Wooden axe','','axe_wooden',1,0,1,10,10,2,10,'','','axe','',0,0,0,0,0,0),
 ('pickaxe_stone','tool','normal',2,'Stone pickaxe','','pickaxe_stone',1,0,1,10,15,2,10,'','','pickaxe','',0,0,0,0,0,0),
 ('armor_leather','armor','normal',1,'Leather armor','','armor_leather',1,0,1,10,15,2,10,'','','','',0,0,0,0,0,0),
@@ -62,6 +64,8 @@ INSERT INTO item_stats VALUES
 ('dagger_wooden',1,2,'fast',0,0,0,10,0,10),('dagger_wooden',2,3,'fast',0,0,0,12,0,20),('dagger_wooden',3,4,'fast',0,0,0,14,0,30),
 ('dagger_wooden',4,5,'veryfast',0,0,0,16,0,40),('dagger_wooden',5,6,'veryfast',0,0,0,18,0,0),
 ('bow_wooden',1,2,'normal',0,0,3,8,0,20),('bow_wooden',2,3,'normal',0,0,3,10,0,0),
+('crossbow_wooden',1,3,'slow',0,0,2,8,0,30),('crossbow_wooden',2,4,'slow',0,0,2,10,0,0),
+('shotgun_iron',1,2,'slow',0,0,2,8,0,40),('shotgun_iron',2,3,'slow',0,0,2,10,0,0),
 ('axe_wooden',1,1,'slow',2,0,0,10,0,10),('axe_wooden',2,1,'slow',3,0,0,12,0,0),
 ('pickaxe_stone',1,1,'slow',2,0,0,10,0,10),('pickaxe_stone',2,1,'slow',3,0,0,12,0,0),
 ('armor_leather',1,0,'normal',0,1,0,10,0,10),('armor_leather',2,0,'normal',0,2,0,12,2,0),
@@ -113,7 +117,7 @@ INSERT INTO translate (key, english) VALUES
 ('quest_box','Break {0} boxes'),('quest_craft','Craft {0} item'),('quest_stage','Clear {0} stages'),
 ('quest_shrine','Pray at {0} shrines'),('quest_boss','Defeat {0} boss'),
 ('fist','Fist'),('hand','Hand'),('body','Body'),('lefthand','Left hand'),('head','Head'),('dagger_wooden','Wooden dagger'),
-('bow_wooden','Wooden bow'),('axe_wooden','Wooden axe'),('pickaxe_stone','Stone pickaxe'),('armor_leather','Leather armor'),
+('bow_wooden','Wooden bow'),('crossbow_wooden','Wooden crossbow'),('shotgun_iron','Iron shotgun'),('axe_wooden','Wooden axe'),('pickaxe_stone','Stone pickaxe'),('armor_leather','Leather armor'),
 ('shield_wooden','Wooden shield'),('helmet_leather','Leather helmet'),('potion_hp','HP potion'),('bomb','Bomb'),('lumber','Lumber'),
 ('treebranch','Tree branch'),('ore_stone','Stone'),('gem','Gem'),('mushroom','Mushroom'),('coin_yellow','Coin'),('heart','Heart');
 UPDATE translate SET korean = '[ko] ' || english, japanese = '[ja] ' || english;
