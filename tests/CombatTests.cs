@@ -11,22 +11,15 @@ using Zentabex;
 
 public class CombatTests
 {
-    static PlayManager Pm => GameObject.FindGameObjectWithTag("PlayManager").GetComponent<PlayManager>();
+    static PlayManager Pm => Harness.Pm;
 
     // A new run on stage 1 (difficulty 1, the map of the fixed seed: the player at (4,29) facing up, free cells around).
     static PlayManager Enter(int stage = 1, string dataPath = null)
     {
         UnityEngine.Random.InitState(1);
-        Harness.StartToMain(dataPath);
-        EngineHost.Exceptions.Clear();
-        GameManager.Instance.SetTutorialStatus(1);
-        var main = UnityEngine.Object.FindObjectOfType<MainManager>();
-        main.startStageNumber = stage;
-        main.PrepareStartGame();
-        Harness.Until(() => SceneManager.GetActiveScene().name == "play");
-        EngineHost.Run(0.5f);
+        var pm = Harness.EnterPlay(stage, dataPath);
         UnityEngine.Random.InitState(1);
-        return Pm;
+        return pm;
     }
 
     static Enemy Spawn(PlayManager pm, int x, int y, string id = "slime", string boss = null)
@@ -41,16 +34,7 @@ public class CombatTests
         return pm.om.GetObjectsFromDic(new MapNode(x, y)).Select(g => g.GetComponent<T>()).Last(c => c != null);
     }
 
-    static void Swipe(Direction d)
-    {
-        Input.mousePosition = new Vector3(100, 100, 0);
-        Input.SetMouseButton(0, true);
-        EngineHost.Step();
-        Input.mousePosition = new Vector3(d == Direction.Right ? 130 : d == Direction.Left ? 70 : 100, d == Direction.Up ? 130 : d == Direction.Down ? 70 : 100, 0);
-        EngineHost.Step();
-        Input.SetMouseButton(0, false);
-        EngineHost.Run(0.2f);
-    }
+    static void Swipe(Direction d) => Harness.Swipe(d, 0.2f);
 
     static void Press(KeyCode k)
     {

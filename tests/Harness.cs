@@ -5,6 +5,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Zentabex;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -26,4 +27,34 @@ public static class Harness
     }
 
     public static void Until(Func<bool> done, float maxSeconds = 10f) => Assert.True(EngineHost.RunUntil(done, maxSeconds));
+
+    public static PlayManager Pm => GameObject.FindGameObjectWithTag("PlayManager").GetComponent<PlayManager>();
+
+    // From the main menu into a stage as the start button does (MainManager.PrepareStartGame, tutorial status and
+    // start stage set first); before() sets the rest of what the menu would have set.
+    public static PlayManager EnterPlay(int stage, string dataPath = null, Action before = null)
+    {
+        StartToMain(dataPath);
+        EngineHost.Exceptions.Clear();
+        GameManager.Instance.SetTutorialStatus(stage == -100 ? 0 : 1);
+        before?.Invoke();
+        var main = UnityEngine.Object.FindObjectOfType<MainManager>();
+        main.startStageNumber = stage;
+        main.PrepareStartGame();
+        Until(() => SceneManager.GetActiveScene().name == "play" && Pm.isGamePlaying);
+        EngineHost.Run(0.5f);
+        return Pm;
+    }
+
+    // A swipe of 30 px from (100,100), then the frames that follow.
+    public static void Swipe(Direction d, float seconds)
+    {
+        Input.mousePosition = new Vector3(100, 100, 0);
+        Input.SetMouseButton(0, true);
+        EngineHost.Step();
+        Input.mousePosition = new Vector3(d == Direction.Right ? 130 : d == Direction.Left ? 70 : 100, d == Direction.Up ? 130 : d == Direction.Down ? 70 : 100, 0);
+        EngineHost.Step();
+        Input.SetMouseButton(0, false);
+        EngineHost.Run(seconds);
+    }
 }

@@ -8,22 +8,18 @@ using Zentabex;
 
 public class PlayItemsTests
 {
-    static PlayManager Pm => GameObject.FindGameObjectWithTag("PlayManager").GetComponent<PlayManager>();
+    static PlayManager Pm => Harness.Pm;
 
     // From the main menu into a stage as the start button does, with a dagger, an axe, 2 potions and 2 bombs to start with.
     static PlayManager Enter(int stage, string dataPath = null)
     {
-        Harness.StartToMain(dataPath);
-        EngineHost.Exceptions.Clear();
-        var gm = GameManager.Instance;
-        gm.SetTutorialStatus(stage == -100 ? 0 : 1);
-        gm.startWeaponId = "dagger_wooden";
-        gm.startToolId = "axe_wooden";
-        gm.startPotionQuantity = gm.startBombQuantity = 2;
-        var main = Object.FindObjectOfType<MainManager>();
-        main.startStageNumber = stage;
-        main.PrepareStartGame();
-        return Loaded(null);
+        return Harness.EnterPlay(stage, dataPath, () =>
+        {
+            var gm = GameManager.Instance;
+            gm.startWeaponId = "dagger_wooden";
+            gm.startToolId = "axe_wooden";
+            gm.startPotionQuantity = gm.startBombQuantity = 2;
+        });
     }
 
     static PlayManager Loaded(PlayManager old)

@@ -10,21 +10,12 @@ using Pathfinding;
 
 public class PlayMoveTests
 {
-    static PlayManager Pm => GameObject.FindGameObjectWithTag("PlayManager").GetComponent<PlayManager>();
+    static PlayManager Pm => Harness.Pm;
 
     // From the main menu into a stage, as the start button does (MainManager.PrepareStartGame, tutorial status and start stage set first).
     static PlayManager Enter(int stage, string control = "swipe")
     {
-        Harness.StartToMain();
-        EngineHost.Exceptions.Clear();
-        PlayerPrefs.SetString("control", control);
-        GameManager.Instance.SetTutorialStatus(stage == -100 ? 0 : 1);
-        var main = UnityEngine.Object.FindObjectOfType<MainManager>();
-        main.startStageNumber = stage;
-        main.PrepareStartGame();
-        Harness.Until(() => SceneManager.GetActiveScene().name == "play");
-        EngineHost.Run(0.5f);
-        return Pm;
+        return Harness.EnterPlay(stage, null, () => PlayerPrefs.SetString("control", control));
     }
 
     static void CheckStage(PlayManager pm, int contentRows, bool battle)
@@ -146,16 +137,7 @@ public class PlayMoveTests
         foreach (var n in Path(pm.prm.player.mapNode, goal, false)) Move(pm, Toward(pm.prm.player.mapNode, n), true);
     }
 
-    static void Swipe(Direction d)
-    {
-        Input.mousePosition = new Vector3(100, 100, 0);
-        Input.SetMouseButton(0, true);
-        EngineHost.Step();
-        Input.mousePosition = new Vector3(d == Direction.Right ? 130 : d == Direction.Left ? 70 : 100, d == Direction.Up ? 130 : d == Direction.Down ? 70 : 100, 0);
-        EngineHost.Step();
-        Input.SetMouseButton(0, false);
-        EngineHost.Run(0.4f);
-    }
+    static void Swipe(Direction d) => Harness.Swipe(d, 0.4f);
 
     [Fact]
     public void MovesBySwipeKeysAndDpad()
