@@ -40,6 +40,7 @@ public static partial class Scenes
                 typeof(StagePanel).GetField(d + "Button").SetValue(p, Part<GameDifficultyButton>(p.transform, d + "Button",
                     b => b.gameDifficulty = d).button);
         });
+        ClickSounds(ui);
         ui.SetActive(true);
     }
 

@@ -50,6 +50,7 @@ public static partial class Scenes
         prm.attackGridWrapper = attackGrid;
         prm.attackGridPrefab = Prefab("attackGridTile");
         prm.reviveEffect = Prefab("reviveEffect").transform;
+        ClickSounds(scene);
         scene.SetActive(true);
         var roots = new List<Transform>();
         foreach (Transform t in scene.transform) roots.Add(t);

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Zentabex;
 
 public static partial class Scenes
@@ -58,6 +59,13 @@ public static partial class Scenes
             typeof(CraftManager), typeof(MusicManager), typeof(SoundManager), typeof(LanguageManager), typeof(AdsManager),
             typeof(GPGSManager), typeof(QuestManager), typeof(ScoreManager), typeof(SaveManager) })
             Root(t.Name, null, t);
+        GameManager.Instance.isRandomSeed = true;
         Root("SplashManager", null, typeof(SplashManager));
+    }
+
+    // The scene's buttons play their click, as the scenes put ZentabexButton on them.
+    static void ClickSounds(GameObject root)
+    {
+        foreach (var b in root.GetComponentsInChildren<Button>(true)) b.gameObject.AddComponent<ZentabexButton>();
     }
 }

@@ -31,12 +31,14 @@ public static class Harness
     public static PlayManager Pm => GameObject.FindGameObjectWithTag("PlayManager").GetComponent<PlayManager>();
 
     // From the main menu into a stage as the start button does (MainManager.PrepareStartGame, tutorial status and
-    // start stage set first); before() sets the rest of what the menu would have set.
+    // start stage set first), on the map of a fixed seed; before() sets the rest of what the menu would have set.
     public static PlayManager EnterPlay(int stage, string dataPath = null, Action before = null)
     {
         StartToMain(dataPath);
         EngineHost.Exceptions.Clear();
         GameManager.Instance.SetTutorialStatus(stage == -100 ? 0 : 1);
+        GameManager.Instance.isRandomSeed = false;
+        GameManager.Instance.currentSeed = "";
         before?.Invoke();
         var main = UnityEngine.Object.FindObjectOfType<MainManager>();
         main.startStageNumber = stage;
