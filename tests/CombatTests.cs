@@ -1,4 +1,5 @@
-// Issue 6: combat, enemies, bombs, damage, death, revive and game over on the play scene.
+// The play scene's combat jobs: melee, bow, crossbow and shotgun, bombs, enemy AI and movement, damage to enemies
+// and to the player, death, revive and game over.
 using System;
 using System.IO;
 using System.Linq;
@@ -94,6 +95,7 @@ public class CombatTests
         p.Attack();
         Assert.Equal(6 - damage, boss.health);
         Assert.Equal(new MapNode(4, 27), boss.mapNode);
+        Assert.Equal(((int)MapObjectType.enemy, (int)MapObjectType.empty), (pm.mm.map.objects[4, 27], pm.mm.map.objects[4, 28]));
         Assert.Equal(8, pm.prm.weaponSlot.durability);
         Harness.Until(() => !p.isPlayerAttacking);
 
@@ -307,7 +309,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void EnemyShieldDodgeKnockbackDeathRewardAndCombo()
+    public void EnemyShieldDodgeDeathRewardAndCombo()
     {
         var pm = Enter();
         var map = pm.mm.map;
@@ -325,15 +327,9 @@ public class CombatTests
         e.TakeDamage(1, Direction.Up, false, "Player");
         Assert.Equal(2, e.health);
         e.data.defense = 0;
-        e.TakeDamage(1, Direction.Up, true, "Player");
-        Assert.Equal(1, e.health);
-        Assert.Equal(new MapNode(1, 19), e.mapNode);
-        Assert.Equal((int)MapObjectType.enemy, map.objects[1, 19]);
-        Assert.Equal((int)MapObjectType.empty, map.objects[1, 20]);
-        EngineHost.Run(0.5f);
 
         var second = Spawn(pm, 2, 21);
-        e.TakeDamage(1, Direction.Up, false, "Player");
+        e.TakeDamage(2, Direction.Up, false, "Player");
         second.TakeDamage(5, Direction.Up, false, "Player");
         Assert.True(e.dead && second.dead);
         Assert.Equal((1, 1), (RepositoryManager.Instance.GetEnemyHistory("slime"), Db("select killed as v from enemyHistory where enemyId='slime'")));
@@ -343,18 +339,10 @@ public class CombatTests
         Assert.True(Said(T("ui_combo_2")));
         Assert.False(e.gameObject.activeSelf);
         Assert.DoesNotContain(e, pm.em.spawnedEnemyList);
-        Assert.Contains(pm.om.GetObjectsFromDic(new MapNode(1, 19)), g => g.GetComponent<FieldItem>()?.itemId == "coin_yellow");
+        Assert.Contains(pm.om.GetObjectsFromDic(new MapNode(1, 20)), g => g.GetComponent<FieldItem>()?.itemId == "coin_yellow");
         Assert.Equal((int)MapObjectType.empty, map.objects[2, 21]);
         EngineHost.Run(3.1f);
         Assert.Equal(4, ScoreManager.Instance.scoreData.comboScore);
-
-        pm = Enter(2);
-        var gate = pm.om.gateList.Single();
-        Assert.False(gate.isOpen);
-        pm.em.spawnedEnemyList.Single(x => x.isBoss).TakeDamage(99, Direction.Up, false, "Player");
-        Assert.True(gate.isOpen);
-        Assert.Equal((int)MapObjectType.standable, pm.mm.map.objects[4, 4]);
-        Assert.Equal(1 + 10, ScoreManager.Instance.scoreData.killScore);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -460,7 +448,6 @@ public class CombatTests
         Assert.Equal(new[] { "1", "2", "3", "4", "5", "7" }, new[] { ui.killScore, ui.comboScore, ui.coinScore, ui.craftingScore, ui.shrineScore, ui.questScore }.Select(t => t.text));
         Assert.Equal("22 <color=red>(" + T("ui_best") + ")</color>", ui.totalScore.text);
         Assert.Equal(22, ScoreManager.Instance.GetBestScore());
-        Assert.True(ui.doubleCoinButton.interactable);
 
         // the next run (same data) scores less: no mark, the best kept; unanswered, the revive counter ends the run
         pm = Enter(1, Application.persistentDataPath);

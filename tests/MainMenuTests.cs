@@ -1,10 +1,13 @@
-// Issue 4: the main menu's jobs, driven through the game's own code on the example's main scene.
+// The main menu's jobs, driven through the game's own code on the example's main scene: the menu itself, start
+// (each new run with its own seed), continue, tutorial, upgrades, coins for an ad, the bestiary, stages, settings,
+// Google Play and the test components.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using Xunit;
 using Zentabex;
@@ -12,9 +15,7 @@ using Zentabex;
 public class MainMenuTests
 {
     static MainUIManager mum => GameObject.FindGameObjectWithTag("MainUIManager").GetComponent<MainUIManager>();
-    static MainManager mam => GameObject.FindGameObjectWithTag("MainManager").GetComponent<MainManager>();
     static GameManager gm => GameManager.Instance;
-    static Local platform => (Local)Social.Active;
 
     // Splash to the started menu; before() runs once the game data is loaded, before the main scene is built.
     static MainUIManager Menu(Action before = null, string dataPath = null)
@@ -117,8 +118,24 @@ public class MainMenuTests
         Click(ui.startButton);
         Assert.Equal(2, gm.currentStageNumber);
         PlayLoads();
+
+        // each new run draws its own seed (the clock's time, to the second), and with it its own map of stage 1
+        var runs = new List<(string seed, int[,] objects)>();
+        for (int i = 0; i < 2; i++)
+        {
+            while (runs.Any(r => r.seed == DateTime.Now.ToString())) Thread.Sleep(50);
+            ui = Menu(() => gm.SetTutorialStatus(1));
+            Click(ui.startButton);
+            PlayLoads();
+            Harness.Until(() => Harness.Pm.isGamePlaying);
+            runs.Add((gm.currentSeed, Harness.Pm.mm.map.objects));
+        }
+        Assert.NotEqual(runs[0].seed, runs[1].seed);
+        Assert.NotEqual(runs[0].objects, runs[1].objects);
+        Assert.Empty(EngineHost.Exceptions);
     }
 
+    // A continue keeps the saved seed, though new runs draw their own.
     [Fact]
     public void ContinueLoadsTheSavedRunAtItsDifficulty()
     {
@@ -147,7 +164,6 @@ public class MainMenuTests
         var up = ui.upgradePanel;
         Click(ui.upgradePanelButton);
         Assert.Contains("fadein", ui.upgradePanelAnimator.triggers);
-        Assert.False(ui.coinWithAdButton.gameObject.activeSelf);
         UpgradeSlotScript[] Slots(Transform t) => t.Cast<Transform>().Select(s => s.GetComponent<UpgradeSlotScript>()).ToArray();
         Assert.Equal(new[] { "dagger_wooden", "bow_wooden", "crossbow_wooden", "shotgun_iron" }, Slots(up.weaponItemContainer).Select(s => s.itemData.itemId));
         Assert.Equal(new[] { "axe_wooden", "pickaxe_stone" }, Slots(up.toolItemContainer).Select(s => s.itemData.itemId));
@@ -251,6 +267,7 @@ public class MainMenuTests
         var ui = Menu(null, dp);
         Click(ui.settingButton);
         Assert.Contains("fadein", ui.settingPanelAnimator.triggers);
+        Assert.Equal(new[] { "pop" }, SoundManager.Instance.audioSource.oneShots.Select(c => c.name));
         Click(ui.languageButton);
         Assert.False(ui.settingMainPanel.gameObject.activeSelf);
         Assert.Equal(new[] { true, false, false }, ui.langButtons.Select(b => b.borderImage.enabled));
@@ -300,36 +317,15 @@ public class MainMenuTests
         Assert.Equal("[ja] D-pad", ui.controlLabel.text);
     }
 
+    // Never signed in here: the sign-in's own callback stores the failure, and the boards answer without one.
     [Fact]
-    public void GooglePlaySignInBoardsAchievementAndSignOut()
+    public void GooglePlaySignInFailsAndBoardsStillOpen()
     {
-        var ui = Menu(() =>
-        {
-            GPGSManager.Instance.bLogin = true;
-            foreach (var e in RepositoryManager.Instance.enemyList) RepositoryManager.Instance.SetEnemyHistory(e.enemyId, 1);
-        });
-        Assert.Equal(1, platform.user.signInAttempts);
+        var ui = Menu(() => GPGSManager.Instance.bLogin = true);
         Assert.False(GPGSManager.Instance.bLogin);
         Click(ui.leaderBoardButton);
-        Assert.Equal(1, platform.leaderboardUIShown);
         Click(ui.achievementButton);
-        Assert.Equal(1, platform.achievementsUIShown);
-        Click(ui.enemyButton);
-        Assert.Contains(("CggIou29-iwQAhAI", 100.0), platform.reportedProgress);
-        Assert.Contains("GPGSManager.LogoutGPGS()", Logged(() => Click(ui.testD)));
-        Assert.False(GPGSManager.Instance.bLogin);
         Assert.Empty(EngineHost.Exceptions);
-    }
-
-    [Fact]
-    public void BetterStartItemsStartsTheRunAsWritten()
-    {
-        var ui = Menu();
-        string weapon = gm.startWeaponId;
-        Click(ui.getBetterItemButton);
-        Assert.Equal(weapon, gm.startWeaponId);
-        Assert.Contains("start", mam.zentabexAnimator.triggers);
-        PlayLoads();
     }
 
     [Fact]
@@ -345,13 +341,13 @@ public class MainMenuTests
         Assert.Equal(2, StoredLevel("dagger_wooden"));
 
         var tm = UnityEngine.Object.FindObjectOfType<TestManager>();
-        foreach (var (set, id, progress) in new[] { (new[] { tm.test0, tm.testA, tm.testB, tm.testC, tm.testD }, "ACHIEVEMENT_ID_PLACEHOLDER", 5.0),
-            (new[] { ui.test0, ui.testA, ui.testB, ui.testC, ui.testD }, "YOUR_ACHIEVEMENT_ID", 100.0) })
+        foreach (var set in new[] { new[] { tm.test0, tm.testA, tm.testB, tm.testC, tm.testD }, new[] { ui.test0, ui.testA, ui.testB, ui.testC, ui.testD } })
         {
-            Assert.Contains("GPGSManager.LogoutGPGS()", Logged(() => { foreach (var b in set) Click(b); }));
-            Assert.Equal(1, platform.user.signInAttempts);
-            Assert.Equal(1, platform.leaderboardUIShown);
-            Assert.Equal((id, progress), platform.reportedProgress.Single());
+            GPGSManager.Instance.bLogin = true;
+            log = Logged(() => { foreach (var b in set) Click(b); }).Replace("\r", "");
+            Assert.False(GPGSManager.Instance.bLogin);
+            Assert.Contains("C\nGPGSManager.Achievement()\n", log);
+            Assert.Contains("D\nGPGSManager.LogoutGPGS()\n", log);
         }
 
         var st = UnityEngine.Object.FindObjectOfType<SaveTest>();

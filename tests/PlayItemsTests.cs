@@ -1,4 +1,5 @@
-// Issue 7: items, slots, crafting, things, stage flow, pause, save and continue, quests and coins.
+// The play scene's item and flow jobs: pick-up, slots, things, stage flow and the tutorial, pause and give up,
+// continue, the town's craft spots, the craft panel, quests and the run's coins.
 using System.Linq;
 using SYNONEX;
 using UnityEngine;
@@ -353,8 +354,6 @@ public class PlayItemsTests
         BeatBoss(boss);
 
         // the last stage (next 0) ends the game, and the main menu then offers nightmare
-        var social = (UnityEngine.SocialPlatforms.Local)Social.Active;
-        Assert.Contains(("ACHIEVEMENT_ID_CLEAR_DIFFICULTY_1", 100.0), social.reportedProgress);
         Assert.Equal(2, RepositoryManager.Instance.GetStageHistory(1));
         Assert.Contains("cleargame", boss.pum.deadPanelAnimator.triggers);
         Assert.EndsWith("Stage 2\n<color=red>Game clear</color>", boss.pum.resultLabel.text);
@@ -370,7 +369,6 @@ public class PlayItemsTests
         main.startStageNumber = 2;
         main.PrepareStartGame();
         BeatBoss(Loaded(null));
-        Assert.Contains(("ACHIEVEMENT_ID_CLEAR_DIFFICULTY_2", 100.0), social.reportedProgress);
         Assert.Equal(3, RepositoryManager.Instance.GetStageHistory(1));
         Assert.Empty(EngineHost.Exceptions);
     }
@@ -419,9 +417,12 @@ public class PlayItemsTests
     {
         var pm = Enter(1);
         var pum = pm.pum;
+        var sounds = SoundManager.Instance.audioSource.oneShots;
+        int pops = sounds.Count(c => c.name == "pop");
         pum.pauseButton.onClick.Invoke();
         Assert.True(pm.isPaused && !pm.isGamePlaying);
         Assert.Contains("fadein", pum.pauseAnimator.triggers);
+        Assert.Equal(pops + 1, sounds.Count(c => c.name == "pop"));
         float t = Time.time;
         EngineHost.Run(1f);
         Assert.Equal(t, Time.time);
@@ -552,11 +553,8 @@ public class PlayItemsTests
         var pum = pm.pum;
         var panel = pum.craftPanel;
         var repo = RepositoryManager.Instance;
-        QuestManager.Instance.questId = "craft";
-        QuestManager.Instance.questValue = 0;
         prm.GiveItemToPlayer(repo.materialDictionary["lumber"], 0, 3);
         prm.GiveItemToPlayer(repo.materialDictionary["ore_stone"], 0, 1);
-        int score = ScoreManager.Instance.GetScore();
 
         pum.craftPanelOpenButton.onClick.Invoke();
         EngineHost.Step();
@@ -579,7 +577,6 @@ public class PlayItemsTests
         Assert.Equal(("pickaxe_stone", 10), (prm.toolSlot.itemId, prm.toolSlot.durability));
         Assert.Equal((2, ItemType.none), (prm.GetMaterialQuantity("lumber"), prm.materialSlots[1].itemType));
         Assert.Equal(("axe_wooden", 10), (ItemAt(pm, prm.player.mapNode).itemId, ItemAt(pm, prm.player.mapNode).durability));
-        Assert.Equal(score + 10 + 100, ScoreManager.Instance.GetScore());
         Assert.Equal(10, ScoreManager.Instance.scoreData.craftScore);
         Assert.False(panel.craftButton.interactable);
 

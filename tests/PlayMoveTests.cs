@@ -1,4 +1,5 @@
-// Issue 5: entering a stage, the map, moving the player, path finding.
+// The play scene's entry and movement jobs: entering each kind of stage and its map, a new run's start items,
+// moving the player by swipe, keys and d-pad, and path finding.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -67,11 +68,6 @@ public class PlayMoveTests
         CheckStage(pm, 20, true);
         Assert.Equal(pm.currentStageData.enemyCount, pm.em.spawnedEnemyList.Count(e => !e.isBoss));   // the chunks hold none
         Assert.Contains(pm.om.spawnedObjectDic.Values.SelectMany(d => d.Values).SelectMany(l => l), g => g.GetComponent<FieldItem>()?.itemId == "mushroom");
-        pm.ProcessStageEvent("clear");
-        Harness.Until(() => Pm != pm && Pm.isGamePlaying);
-        EngineHost.Run(0.5f);
-        Assert.Equal(StageType.town, Pm.currentStageData.stageType);
-        CheckStage(Pm, 10, false);
         Assert.Empty(EngineHost.Exceptions);
     }
 

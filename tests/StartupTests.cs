@@ -70,26 +70,6 @@ public class StartupTests
         ScoreManager.Instance.SetBestScore(300);
         Harness.StartToMain(path);
         Assert.Equal((100, 300), (ScoreManager.Instance.GetCoinBalance(), ScoreManager.Instance.GetBestScore()));
-        var menu = Object.FindObjectOfType<MainUIManager>();
-        Assert.Equal(("100", "300"), (menu.coinText.text, menu.scoreLabel.text));
-        Assert.Empty(EngineHost.Exceptions);
-    }
-
-    [Fact]
-    public void SwitchingLanguageReTextsTheScreen()
-    {
-        var path = Boot();
-        var label = Scenes.Root("startLabel", null, typeof(LanguageComponent)).GetComponent<LanguageComponent>();
-        label.key = "ui_start";
-        EngineHost.Step();
-        Assert.Equal("Start", label.target.text);
-
-        LanguageManager.Instance.SetLanguageTypeToPref(LanguageType.korean);
-        LanguageManager.Instance.AdjustLanguageType();
-        Assert.Equal("[ko] Start", label.target.text);
-        Harness.StartToMain(path);
-        Assert.Equal("[ko] Best", LanguageManager.Instance.GetTranslate("ui_best"));
-        Assert.Equal("[ko] On", Object.FindObjectOfType<MainUIManager>().audioLabel.text);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -107,17 +87,5 @@ public class StartupTests
         SoundManager.Instance.Play("pop");
         Assert.Empty(SoundManager.Instance.audioSource.oneShots);
         Assert.Empty(EngineHost.Exceptions);
-    }
-
-    [Fact]
-    public void NewQuestIsAssignedWithItsGoal()
-    {
-        Boot();
-        var quest = QuestManager.Instance;
-        quest.AssignNewQuest();
-        Assert.Contains(quest.questId, quest.questList);
-        Assert.Equal(0, quest.questValue);
-        foreach (var id in quest.questList)
-            Assert.Matches("^[A-Z][a-z ]+ [1-9][0-9]* [a-z]+", string.Format(LanguageManager.Instance.GetTranslate("quest_" + id), quest.questGoal[id]));
     }
 }

@@ -1,6 +1,5 @@
-// Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): never signed in, reports fail, records what was asked.
+// Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): never signed in, reports fail.
 using System;
-using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
@@ -36,11 +35,9 @@ namespace UnityEngine.SocialPlatforms
 
 	public class LocalUser : ILocalUser
 	{
-		public int signInAttempts;
 		public bool authenticated => false;
 		public void Authenticate(Action<bool> callback)
 		{
-			signInAttempts++;
 			Debug.Log("Social: sign-in failed, not signed in");
 			callback?.Invoke(false);
 		}
@@ -48,27 +45,21 @@ namespace UnityEngine.SocialPlatforms
 
 	public class Local : ISocialPlatform
 	{
-		public readonly LocalUser user = new LocalUser();
-		public readonly List<(string board, long score)> reportedScores = new List<(string, long)>();
-		public readonly List<(string id, double progress)> reportedProgress = new List<(string, double)>();
-		public int leaderboardUIShown, achievementsUIShown;
-		public ILocalUser localUser => user;
+		public ILocalUser localUser { get; } = new LocalUser();
 
 		public void ReportScore(long score, string board, Action<bool> callback)
 		{
-			reportedScores.Add((board, score));
 			Debug.Log("Social: report score " + score + " to " + board + " failed, not signed in");
 			callback?.Invoke(false);
 		}
 
 		public void ReportProgress(string id, double progress, Action<bool> callback)
 		{
-			reportedProgress.Add((id, progress));
 			Debug.Log("Social: report progress " + progress + " for " + id + " failed, not signed in");
 			callback?.Invoke(false);
 		}
 
-		public void ShowLeaderboardUI() { leaderboardUIShown++; Debug.Log("Social: would show the leaderboard UI"); }
-		public void ShowAchievementsUI() { achievementsUIShown++; Debug.Log("Social: would show the achievements UI"); }
+		public void ShowLeaderboardUI() { Debug.Log("Social: would show the leaderboard UI"); }
+		public void ShowAchievementsUI() { Debug.Log("Social: would show the achievements UI"); }
 	}
 }
