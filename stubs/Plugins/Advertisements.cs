@@ -1,5 +1,4 @@
 // Stand-in for Unity Ads (UnityEngine.Advertisements): no ad is ever ready or showing.
-using System;
 
 namespace UnityEngine.Advertisements
 {
@@ -9,6 +8,6 @@ namespace UnityEngine.Advertisements
 		public static bool IsReady(string placementId = null) => false;
 	}
 
-	public class ShowOptions { public Action<ShowResult> resultCallback { get; set; } }
+	public class ShowOptions { }
 	public enum ShowResult { Failed, Skipped, Finished }
 }

@@ -20,12 +20,11 @@ namespace GooglePlayGames.BasicApi
 {
 	public class PlayGamesClientConfiguration
 	{
-		public static readonly PlayGamesClientConfiguration DefaultConfiguration = new PlayGamesClientConfiguration();
 		public class Builder { public PlayGamesClientConfiguration Build() => new PlayGamesClientConfiguration(); }
 	}
 
 	public class PlayerStats { }
-	public enum CommonStatusCodes { Success = 0, SignInRequired = 4 }
+	public enum CommonStatusCodes { }
 }
 
 namespace GooglePlayGames.BasicApi.SavedGame { public interface ISavedGameClient { } }

@@ -38,7 +38,6 @@ namespace UnityEngine
         public bool CompareTag(string t) => tag == t;
         public static GameObject Find(string name) => World.scene.FirstOrDefault(g => g.Live && g.name == name);
         public static GameObject FindGameObjectWithTag(string tag) => World.scene.FirstOrDefault(g => g.Live && g.tag == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => World.scene.Where(g => g.Live && g.tag == tag).ToArray();
 
         internal void Attach(Component c) { c.go = this; comps.Add(c); }
 
@@ -75,17 +74,7 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType);
         public T GetComponent<T>() => comps.OfType<T>().FirstOrDefault();
-        public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.comps.OfType<T>()).ToArray();
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.par)
-            {
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
     }
 }

@@ -25,12 +25,10 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !Dead(o);
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, default, default);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, default, default);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, true, position, rotation);
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, false, default, default);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, true, position, rotation);
 
         public static void Destroy(Object obj, float t = 0f) { if (obj) World.destroys.Add(Tuple.Create(obj, Time.time + t)); }
-        public static void DestroyImmediate(Object obj) => World.Kill(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             var g = target as GameObject ?? (target as Component)?.gameObject;
@@ -41,7 +39,7 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type) => World.Each(type, false).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => World.Each(typeof(T), false).Cast<T>().ToArray();
 
-        static Object Clone(Object orig, Transform parent, bool place, Vector3 pos, Quaternion rot)
+        static Object Clone(Object orig, bool place, Vector3 pos, Quaternion rot)
         {
             var root = orig as GameObject ?? (orig as Component)?.gameObject;
             var map = new Dictionary<object, object>(new RefEq());
@@ -55,7 +53,6 @@ namespace UnityEngine
             foreach (var p in map.ToArray())
                 if (p.Key is Component c && !(c is Transform)) CopyFields(c, p.Value, c.GetType(), typeof(Component), map);
             copy.name = root.name + "(Clone)";
-            if (parent) copy.transform.SetParent(parent, false);
             if (place) { copy.transform.position = pos; copy.transform.rotation = rot; }
             if (copy.activeInHierarchy) World.Activate(copy, true);
             return (Object)map[orig];

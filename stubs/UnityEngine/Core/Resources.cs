@@ -55,7 +55,6 @@ namespace UnityEngine
                 .Select(f => Load(Path.ChangeExtension(f.Substring(Root.Length + 1), null)))
                 .OrderBy(o => o.name, StringComparer.Ordinal).ToArray();
         }
-        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path).OfType<T>().ToArray();
 
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
@@ -64,7 +63,6 @@ namespace UnityEngine
             Array.Copy(l, a, l.Length);
             return (Object[])a;
         }
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object => (T[])FindObjectsOfTypeAll(typeof(T));
 
         static GameObject Prefab(string file, string path)
         {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -29,10 +28,7 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool pressed) => Set((int)key, pressed);
         public static void SetMouseButton(int button, bool pressed) => Set(-1 - button, pressed);
         static void Set(int k, bool on) { if (on ? held.Add(k) : held.Remove(k)) (on ? down : up).Add(k); }
-        public static bool GetKey(KeyCode key) => held.Contains((int)key);
         public static bool GetKeyDown(KeyCode key) => down.Contains((int)key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains((int)key);
-        public static bool GetMouseButton(int button) => held.Contains(-1 - button);
         public static bool GetMouseButtonDown(int button) => down.Contains(-1 - button);
         public static bool GetMouseButtonUp(int button) => up.Contains(-1 - button);
         internal static void EndFrame() { down.Clear(); up.Clear(); }
@@ -61,14 +57,9 @@ namespace UnityEngine
         }
         internal static void Reset() => d = null;
         public static int GetInt(string key, int defaultValue = 0) => D.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => D.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => D.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) => D[key] = value;
-        public static void SetFloat(string key, float value) => D[key] = value;
         public static void SetString(string key, string value) => D[key] = value;
-        public static bool HasKey(string key) => D.ContainsKey(key);
-        public static void DeleteKey(string key) => D.Remove(key);
-        public static void DeleteAll() => D.Clear();
         public static void Save() => File.WriteAllLines(F, D.Select(p => (p.Value is int ? "i " : p.Value is float ? "f " : "s ")
             + Uri.EscapeDataString(p.Key) + " " + Uri.EscapeDataString(p.Value is float f ? f.ToString("R", Inv) : Convert.ToString(p.Value, Inv))));
     }
@@ -102,11 +93,9 @@ namespace UnityEngine
         public WWW(string url)
         {
             try { bytes = File.ReadAllBytes(url.StartsWith("file://") ? url.Substring(7) : url); }
-            catch (Exception e) { error = e.Message; }
+            catch (Exception) { }
         }
         public byte[] bytes { get; }
-        public string text => bytes == null ? "" : Encoding.UTF8.GetString(bytes);
-        public string error { get; }
         public int bytesDownloaded => bytes?.Length ?? 0;
         public bool isDone => true;
         public override bool keepWaiting => false;
@@ -114,8 +103,6 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        static int level;
-        public static void SetQualityLevel(int index) => level = index;
-        public static int GetQualityLevel() => level;
+        public static void SetQualityLevel(int index) { }
     }
 }

@@ -7,9 +7,8 @@ namespace UnityEngine
     {
         public float speed = 1f;
         public List<string> triggers = new List<string>();
-        public List<string> trueBools = new List<string>();
         public void SetTrigger(string name) => triggers.Add(name);
-        public void SetBool(string name, bool value) { trueBools.Remove(name); if (value) trueBools.Add(name); }
+        public void SetBool(string name, bool value) { }
     }
 
     public class Material : Object
@@ -42,10 +41,9 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public bool isPlaying { get; private set; }
         public List<AudioClip> oneShots = new List<AudioClip>();
-        public void Play() => isPlaying = clip != null;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
+        public void Stop() { }
         public void PlayOneShot(AudioClip clip) => oneShots.Add(clip);
     }
 
@@ -71,10 +69,9 @@ namespace UnityEngine
     {
         public Color startColor = Color.white;
         public float startLifetime = 5f;
-        public bool isPlaying { get; private set; }
         public MainModule main => new MainModule(this);
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
+        public void Stop() { }
         public int GetParticles(Particle[] particles) => 0;
 
         public struct MainModule
