@@ -272,7 +272,7 @@ namespace UnityEngine
             var y = c.wait = c.it.Current;
             c.frame = Time.frameCount;
             if (y is WaitForSeconds w) c.until = Time.time + w.seconds;
-            else if (y is IEnumerator e && !(y is CustomYieldInstruction)) c.wait = c.child = StartRoutine(c.owner, e, null);
+            else if (y is IEnumerator e) c.wait = c.child = StartRoutine(c.owner, e, null);
         }
 
         internal static bool Ready(Coroutine c) => Time.frameCount > c.frame && (c.wait is WaitForSeconds ? Time.time >= c.until

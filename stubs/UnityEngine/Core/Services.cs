@@ -50,7 +50,7 @@ namespace UnityEngine
                     foreach (var s in File.ReadAllLines(F).Select(l => l.Split(' ')))
                     {
                         var v = Uri.UnescapeDataString(s[2]);
-                        d[Uri.UnescapeDataString(s[1])] = s[0] == "i" ? int.Parse(v, Inv) : s[0] == "f" ? (object)float.Parse(v, Inv) : v;
+                        d[Uri.UnescapeDataString(s[1])] = s[0] == "i" ? int.Parse(v, Inv) : (object)v;
                     }
                 return d;
             }
@@ -60,8 +60,8 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => D.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) => D[key] = value;
         public static void SetString(string key, string value) => D[key] = value;
-        public static void Save() => File.WriteAllLines(F, D.Select(p => (p.Value is int ? "i " : p.Value is float ? "f " : "s ")
-            + Uri.EscapeDataString(p.Key) + " " + Uri.EscapeDataString(p.Value is float f ? f.ToString("R", Inv) : Convert.ToString(p.Value, Inv))));
+        public static void Save() => File.WriteAllLines(F, D.Select(p => (p.Value is int ? "i " : "s ")
+            + Uri.EscapeDataString(p.Key) + " " + Uri.EscapeDataString(Convert.ToString(p.Value, Inv))));
     }
 
     public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
