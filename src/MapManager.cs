@@ -306,7 +306,7 @@ public class MapManager : MonoBehaviour
 		var sectorCount = (stageData.mapHeight + Map.sectorHeight * 2) / Map.sectorHeight;
 		for (int i = 0; i < sectorCount; ++i)
 		{
-			var randomCount = prng.Next(minNumber, maxNumber);
+			var randomCount = prng.Next(minNumber, maxNumber + 1);
 			
 			for (int j = 0; j < randomCount;)
 			{

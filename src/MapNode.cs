@@ -12,7 +12,7 @@ public struct MapNode
         y = _y;
     }
 
-    public string ToString()
+    public override string ToString()
     {
         return "(" + x.ToString() + "," + y.ToString() + ")";
     }

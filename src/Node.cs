@@ -60,7 +60,7 @@ public class Node : IHeapItem<Node>
         return -compare;
     }
 
-    public string ToString()
+    public override string ToString()
     {
         return "(" + gridX.ToString() + "," + gridY.ToString() + ")";
     }

@@ -63,7 +63,7 @@ public static class Noise
                 {
                     maxNoiseHeight = noiseHeight;
                 }
-                else if (noiseHeight < minNoiseHeight)
+                if (noiseHeight < minNoiseHeight)
                 {
                     minNoiseHeight = noiseHeight;
                 }

@@ -480,11 +480,11 @@ public class ObjectManager : MonoBehaviour
             {
                 if (target.y > origin.y)
                 {
-                    return Direction.Up;
+                    return Direction.Down;
                 }
                 else
                 {
-                    return Direction.Down;
+                    return Direction.Up;
                 }
             }
         }

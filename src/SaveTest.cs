@@ -43,16 +43,17 @@ public class SaveTest : MonoBehaviour
     {
         if (File.Exists(Application.persistentDataPath + "/" + fileName))
         {
-            FileStream file = File.Open(Application.persistentDataPath + "/" + fileName, FileMode.Open);
-            BinaryReader reader = new BinaryReader(file);
-            int count = reader.ReadInt32();
-            List<int> loadedList = new List<int>();
-            for (int i = 0; i < count; i++)
+            using (FileStream file = File.Open(Application.persistentDataPath + "/" + fileName, FileMode.Open))
             {
-                loadedList.Add(reader.ReadInt32());
+                BinaryReader reader = new BinaryReader(file);
+                int count = reader.ReadInt32();
+                List<int> loadedList = new List<int>();
+                for (int i = 0; i < count; i++)
+                {
+                    loadedList.Add(reader.ReadInt32());
+                }
+                integerList = loadedList;
             }
-            integerList = loadedList;
-            file.Close();
         }
         else
         {

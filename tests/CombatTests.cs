@@ -72,6 +72,7 @@ public class CombatTests
     {
         var pm = Enter();
         var p = pm.prm.player;
+        Harness.SecondPart("prefab/enemy/golem");
         var golem = Spawn(pm, 5, 29, "golem");
         Swipe(Direction.Right);
         Assert.Equal(Direction.Right, p.direction);
@@ -86,6 +87,7 @@ public class CombatTests
         Assert.Equal(9, pm.prm.weaponSlot.durability);
         Assert.Equal(9f, pm.pum.equipSlots[0].durabilitySlider.value);
         Harness.Until(() => !p.isPlayerAttacking);
+        Assert.Equal("first second", Harness.Looks(golem.body)); // after the hit's flash each part has its own look back
 
         // a knock-back weapon (the data has none: the dagger made one) pushes the enemy it hits a cell away
         ((WeaponModel)pm.prm.weaponSlot.itemData).isKnockBack = true;
@@ -282,7 +284,6 @@ public class CombatTests
         hold.data.movementType = EnemyMovementType.hold;
         var holdFar = Spawn(pm, 4, 27);
         holdFar.data.movementType = EnemyMovementType.hold;
-        pm.om.GetObjectsFromDic(new MapNode(4, 4))[0].GetComponent<Door>().OpenDoor(); // the escape target lies behind the door on this map
         var escape = Spawn(pm, 6, 27);
         escape.data.movementType = EnemyMovementType.escape;
         var wander = Spawn(pm, 2, 26);
@@ -290,7 +291,7 @@ public class CombatTests
         EngineHost.Run(3f);
         Assert.Equal((new MapNode(3, 29), Direction.Right), (hold.mapNode, hold.direction));
         Assert.Equal(new MapNode(4, 27), holdFar.mapNode);
-        Assert.NotEqual(new MapNode(6, 27), escape.mapNode);
+        Assert.True(escape.mapNode.x >= 6 && escape.mapNode.y < 27, "the escaper flees away from the player at (4,29)");
         Assert.NotEqual(new MapNode(2, 26), wander.mapNode);
 
         // an enemy of sector 0 (seeing far) stops while the map hides its sector and wakes when it is shown again

@@ -2,6 +2,7 @@
 // runs the game's start-up through the example's scene builders and steps frames.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -47,6 +48,18 @@ public static class Harness
         EngineHost.Run(0.5f);
         return Pm;
     }
+
+    // A second part of its own material under a placeholder prefab's body, before the prefab is spawned.
+    public static void SecondPart(string prefab)
+    {
+        var body = ((GameObject)Resources.Load(prefab)).GetComponentInChildren<Renderer>();
+        body.sharedMaterial = new Material { name = "first" };
+        var part = EngineHost.MakePrefab(new GameObject("part", typeof(Renderer)));
+        part.GetComponent<Renderer>().sharedMaterial = new Material { name = "second" };
+        part.transform.SetParent(body.transform);
+    }
+
+    public static string Looks(Transform body) => string.Join(" ", body.GetComponentsInChildren<Renderer>().Select(r => r.sharedMaterial.name));
 
     // A swipe of 30 px from (100,100), then the frames that follow.
     public static void Swipe(Direction d, float seconds)

@@ -115,6 +115,10 @@ public class PlayItemsTests
         Act(pm, TouchInput.SwipeUp);
         Assert.Equal(("lumber", 1), (prm.materialSlots[0].itemId, prm.materialSlots[0].quantity));
         Assert.Equal("1", pm.pum.materialSlots[0].quantityText.text);
+        // all material slots full: another material is refused, so the player leaves it on the ground
+        for (int i = 1; i < prm.materialSlots.Count; i++) prm.AddItemToSlot(i, ItemType.material, "gem", 0, 1);
+        Assert.False(prm.GiveItemToPlayer(RepositoryManager.Instance.materialDictionary["ore_stone"], 0, 1));
+        Assert.DoesNotContain(prm.materialSlots, m => m.itemId == "ore_stone");
 
         int max = p.startingHealth, health = p.health, hearts = pm.pum.hearts.Count;
         Act(pm, TouchInput.SwipeUp);
@@ -211,6 +215,7 @@ public class PlayItemsTests
         var repo = RepositoryManager.Instance;
         QuestManager.Instance.questId = "shrine";
         QuestManager.Instance.questValue = 0;
+        foreach (var id in new[] { "tree_field", "rock_stone", "door_wooden" }) Harness.SecondPart("prefab/fieldthing/" + id);
 
         // a trap hits the player standing in its range once its delay has passed (its clip calls Trap.Attack)
         var trap = Put<Trap>(pm, 4, 18, "trap_basic", type: MapObjectType.standable);
@@ -227,6 +232,7 @@ public class PlayItemsTests
         prm.GiveItemToPlayer(repo.toolDictionary["pickaxe_stone"], 10, 1);
         Swing(pm);
         Assert.Equal(1, tree.health);
+        Assert.Equal("first second", Harness.Looks(tree.body)); // after the hit's flash each part has its own look back
         prm.GiveItemToPlayer(repo.toolDictionary["axe_wooden"], 10, 1);
         Swing(pm);
         Assert.True(tree.dead);
@@ -247,6 +253,7 @@ public class PlayItemsTests
         rock = Put<Rock>(pm, 4, 15, "rock_stone", type: MapObjectType.nonstandable);
         Swing(pm);
         Assert.Equal(2, rock.health);
+        Assert.Equal("first second", Harness.Looks(rock.body));
         Swing(pm);
         Assert.Equal("ore_stone", ItemAt(pm, new MapNode(4, 15)).itemId);
         Act(pm, TouchInput.SwipeUp);
@@ -274,8 +281,11 @@ public class PlayItemsTests
         Act(pm, TouchInput.SwipeUp);
         Assert.Equal("bow_wooden", prm.weaponSlot.itemId);
 
-        // a door opens and lets the player through
+        // a door takes a hit, then opens and lets the player through
         var door = Put<Door>(pm, 4, 12, "door_wooden", type: MapObjectType.nonstandable);
+        door.TakeDamage(1, Direction.Up, false, "Player");
+        EngineHost.Run(0.1f);
+        Assert.Equal("first second", Harness.Looks(door.body));
         Act(pm, TouchInput.SwipeUp);
         Assert.True(door.isOpen);
         Act(pm, TouchInput.SwipeUp);
@@ -565,6 +575,12 @@ public class PlayItemsTests
         Assert.Equal(new[] { "potion_hp", "bomb" }, Slots(panel.potionItemContainer).Select(c => c.itemData.itemId));
         Assert.Equal("Wooden dagger", panel.infoTitle.text);
         Assert.True(panel.craftButton.interactable);
+        // reopened with the first weapon locked: nothing is selected to craft
+        panel.craftPanelCloseButton.onClick.Invoke();
+        repo.SetPlayerItemFound("dagger_wooden", false);
+        pum.craftPanelOpenButton.onClick.Invoke();
+        EngineHost.Step();
+        Assert.False(panel.craftButton.interactable);
 
         var pickaxe = Slots(panel.toolItemContainer).Single(c => c.itemData.itemId == "pickaxe_stone");
         pickaxe.button.onClick.Invoke();

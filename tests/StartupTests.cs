@@ -50,6 +50,7 @@ public class StartupTests
     {
         var path = Boot();
         Assert.Equal("1", Sql("playerdb.db", "select patched from dbpatch where patchId = 1", "patched"));
+        Assert.Equal("1", PatchManager.ExecuteDataSet("playerdb.db", "select patched from dbpatch where patchId = 1").Tables[0].Rows[0][0].ToString());
         Assert.True(RepositoryManager.Instance.playerItemFoundDictionary["axe_wooden"]);
 
         Sql("playerdb.db", "update upgrade set found = 0 where itemId = 'axe_wooden'");

@@ -185,11 +185,12 @@ namespace Zentabex
 		{
 			// Clearing the selection lets MakeItemLists focus the first slot it creates, which is
 			// the lowest-order weapon that has materials. Refresh then shows that item, or returns
-			// without drawing if the item is not found yet.
+			// without drawing if the item is not found yet, leaving the craft button off.
 			this.selectedCraftSlot = null;
 			pm.pum.isCraftPanelOpend = true;
 			animator.SetTrigger("fadein");
 			MakeItemLists();
+			craftButton.interactable = false;
 			Refresh();
 			if(pm.pum.isInfoPanelActive) {
 				pm.pum.SetInfoPanelActive(false);

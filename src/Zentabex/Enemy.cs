@@ -619,7 +619,7 @@ namespace Zentabex
             MapNode enemyMapNode = mapNode;
             MapNode hostMapNode = mapNodeTarget.mapNode;
 
-            MapNode directionMapNode = new MapNode((enemyMapNode.x - hostMapNode.x), (enemyMapNode.y - hostMapNode.y));
+            MapNode directionMapNode = new MapNode(enemyMapNode.x + (enemyMapNode.x - hostMapNode.x), enemyMapNode.y + (enemyMapNode.y - hostMapNode.y));
 
             int radius = 1;
             int i, j;
@@ -942,7 +942,7 @@ namespace Zentabex
 
             for (int i = 0; i < bodyRenderer.Length; i++)
             {
-                bodyRenderer[i].material = originalMaterial;
+                bodyRenderer[i].material = bodyMaterial[i];
             }
         }
 

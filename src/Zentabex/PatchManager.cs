@@ -294,8 +294,9 @@ namespace Zentabex
 		#region copy database to path
 		
 		/// <summary>
-		/// On Android and iPhone, the file is read through a jar:file URL inside the app package
-		/// and written to persistentDataPath. On other platforms it is copied from
+		/// On Android and iPhone, the file is read through WWW (a jar:file URL inside the app
+		/// package on Android, a file URL into streamingAssetsPath on iPhone) and written to
+		/// persistentDataPath. On other platforms it is copied from
 		/// streamingAssetsPath to Application.dataPath. When the target exists and forceOverwrite
 		/// is false, nothing is copied.
 		/// </summary>
@@ -307,7 +308,7 @@ namespace Zentabex
 				if (File.Exists(filePath) && !forceOverwrite){
 					Debug.Log("file alreacy exist so copy is ignored : " + databaseFile);
 				}else{
-					WWW loadDB = new WWW("jar:file://" + Application.dataPath + "!/assets/" + databaseFile);
+					WWW loadDB = new WWW((Application.platform == RuntimePlatform.Android ? "jar:file://" + Application.dataPath + "!/assets/" : "file://" + Application.streamingAssetsPath + "/") + databaseFile);
 					string length = loadDB.bytesDownloaded.ToString();
 					while(!loadDB.isDone) {
 					}
@@ -353,7 +354,9 @@ namespace Zentabex
 			if (File.Exists(destFilePath) && !forceOverwrite){
 				Debug.Log("Copy is skipped : " + databaseFile);
 			}else{
-				sourceFilePath = Application.streamingAssetsPath + "/" + sourceFilePath;
+				// WWW needs a URL: streamingAssetsPath carries its jar:file scheme on Android and is a
+				// plain path elsewhere.
+				sourceFilePath = (Application.streamingAssetsPath.Contains("://") ? "" : "file://") + Application.streamingAssetsPath + "/" + sourceFilePath;
 
 				var dbCon = new WWW(sourceFilePath);							
 				// Yielding the WWW pauses this coroutine until the load finishes, so the bytes
@@ -384,16 +387,15 @@ namespace Zentabex
 		#region Replay core code
 		
 		/// <summary>
-		/// Android reads from persistentDataPath, and every other platform reads from
-		/// Application.dataPath, which is where CopyDB writes outside Android and iPhone. The
-		/// connection string is kept in the connection field.
+		/// Every platform reads from persistentDataPath, where InitCo copies and patches the
+		/// databases. The connection string is kept in the connection field.
 		/// </summary>
 		private void OpenDB (string databaseFile){
 			string filePath = string.Empty;
 			if (Application.platform == RuntimePlatform.Android) {
 				filePath = Application.persistentDataPath + "/" + databaseFile;
 			} else {		
-				filePath = Application.dataPath + "/" + databaseFile;
+				filePath = Application.persistentDataPath + "/" + databaseFile;
 			}
 
 			connection = "URI=file:" + filePath;
@@ -566,15 +568,15 @@ namespace Zentabex
 
 			#region DataSet
 		/// <summary>
-		/// Uses the same platform split as OpenDB: persistentDataPath on Android,
-		/// Application.dataPath elsewhere.
+		/// Uses the same path as OpenDB: persistentDataPath, where InitCo copies and patches the
+		/// databases.
 		/// </summary>
 		public static string GetConStr (string databaseFile){
 			string connection = string.Empty;
 			if (Application.platform == RuntimePlatform.Android) {
 				connection = "URI=file:" + Application.persistentDataPath + "/" + databaseFile;	
 			} else {
-				connection = "URI=file:" + Application.dataPath + "/" + databaseFile;
+				connection = "URI=file:" + Application.persistentDataPath + "/" + databaseFile;
 			}	
 			return connection;
 		}

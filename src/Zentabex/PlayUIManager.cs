@@ -859,9 +859,9 @@ namespace Zentabex
 
         public void ShowAdAndGiveCoin()
         {
+            pm.isAdRunning = true;
             xiangjiaoad.showvideo();
             ShowAdAndGiveCoinCallBack(ShowResult.Finished);
-            pm.isAdRunning = true;
         }
 
         public void ShowAdAndGiveCoinCallBack(ShowResult result)
@@ -907,9 +907,9 @@ namespace Zentabex
 
         public void ContinueGame()
         {
+            pm.isAdRunning = true;
             xiangjiaoad.showvideo();
             ContinuGameCallBack(ShowResult.Finished);
-            pm.isAdRunning = true;
         }
 
         public void ContinueGameWithCoin()

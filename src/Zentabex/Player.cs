@@ -1543,7 +1543,7 @@ namespace Zentabex
                     if (bodyRenderer[j].gameObject.layer == LayerMask.NameToLayer("EquipItem"))
                         continue;
 
-                    bodyRenderer[j].material = originalMaterial;
+                    bodyRenderer[j].material = bodyMaterial[j];
                 }
 
                 yield return new WaitForSeconds(0.0625f);

@@ -884,6 +884,7 @@ namespace Zentabex
 					player.health += 2;
 					pm.pum.UpdateHealthUI();
 					SoundManager.Instance.Play("heart");
+					isGiving = true;
 				}
 				else if (itemData.itemType == ItemType.coin)
 				{
@@ -891,6 +892,7 @@ namespace Zentabex
 					AddCoin(itemData.value);
 					pm.AddScore(itemData.value, ScoreType.coin);
 					SoundManager.Instance.Play("coin");
+					isGiving = true;
 				}
 				else if (itemData.itemType == ItemType.potion)
 				{
@@ -923,7 +925,6 @@ namespace Zentabex
 						SoundManager.Instance.Play("pickup");
 					}
 				}
-				isGiving = true;
 			}
 			return isGiving;
 		}

@@ -222,7 +222,7 @@ namespace Zentabex
             SQLiteQuery query = new SQLiteQuery(db, "select * from color");
             while (query.Step())
             {
-                Color item = new Color(((float) query.GetInteger("red")) / 256f, ((float) query.GetInteger("green")) / 256f, ((float) query.GetInteger("blue")) / 256f, ((float) query.GetInteger("alpha")) / 256f);
+                Color item = new Color(((float) query.GetInteger("red")) / 255f, ((float) query.GetInteger("green")) / 255f, ((float) query.GetInteger("blue")) / 255f, ((float) query.GetInteger("alpha")) / 255f);
                 this.colorList.Add(item);
                 this.colorDictionary.Add(query.GetString("colorId"), item);
             }

@@ -102,11 +102,12 @@ namespace Zentabex
                 // Set before Deserialize so each type in the stream goes through BindToType; a
                 // refused type makes Deserialize throw SerializationException to the caller.
                 bf.Binder = new SaveDataBinder();
-                FileStream file = File.Open(Application.persistentDataPath + "/" + fileName, FileMode.Open);
-                SaveData saveData = (SaveData)bf.Deserialize(file);
-                file.Close();
+                using (FileStream file = File.Open(Application.persistentDataPath + "/" + fileName, FileMode.Open))
+                {
+                    SaveData saveData = (SaveData)bf.Deserialize(file);
 
-                return saveData;
+                    return saveData;
+                }
             }
             else
             {

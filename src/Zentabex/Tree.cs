@@ -167,7 +167,7 @@ namespace Zentabex
             yield return new WaitForSeconds(0.05f);
             for (int i = 0; i < bodyRenderer.Length; i++)
             {
-                bodyRenderer[i].material = originalMaterial;
+                bodyRenderer[i].material = bodyMaterial[i];
             }
         }
 
