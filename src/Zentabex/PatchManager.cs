@@ -294,9 +294,8 @@ namespace Zentabex
 		#region copy database to path
 		
 		/// <summary>
-		/// On Android and iPhone, the file is read through WWW (a jar:file URL inside the app
-		/// package on Android, a file URL into streamingAssetsPath on iPhone) and written to
-		/// persistentDataPath. On other platforms it is copied from
+		/// On Android and iPhone, the file is read from streamingAssetsPath through WWW and written
+		/// to persistentDataPath. On other platforms it is copied from
 		/// streamingAssetsPath to Application.dataPath. When the target exists and forceOverwrite
 		/// is false, nothing is copied.
 		/// </summary>
@@ -308,7 +307,7 @@ namespace Zentabex
 				if (File.Exists(filePath) && !forceOverwrite){
 					Debug.Log("file alreacy exist so copy is ignored : " + databaseFile);
 				}else{
-					WWW loadDB = new WWW((Application.platform == RuntimePlatform.Android ? "jar:file://" + Application.dataPath + "!/assets/" : "file://" + Application.streamingAssetsPath + "/") + databaseFile);
+					WWW loadDB = new WWW(GetStreamingAssetUrl(databaseFile));
 					string length = loadDB.bytesDownloaded.ToString();
 					while(!loadDB.isDone) {
 					}
@@ -335,6 +334,14 @@ namespace Zentabex
 		}
 
 		/// <summary>
+		/// WWW needs a URL: streamingAssetsPath carries its jar:file scheme (inside the app package)
+		/// on Android and is a plain path elsewhere.
+		/// </summary>
+		private static string GetStreamingAssetUrl(string databaseFile){
+			return (Application.streamingAssetsPath.Contains("://") ? "" : "file://") + Application.streamingAssetsPath + "/" + databaseFile;
+		}
+
+		/// <summary>
 		/// On every platform the target is persistentDataPath. The source is loaded from
 		/// streamingAssetsPath through WWW, and the coroutine waits for the download. When the
 		/// target exists and forceOverwrite is false, the coroutine ends without loading anything.
@@ -354,9 +361,7 @@ namespace Zentabex
 			if (File.Exists(destFilePath) && !forceOverwrite){
 				Debug.Log("Copy is skipped : " + databaseFile);
 			}else{
-				// WWW needs a URL: streamingAssetsPath carries its jar:file scheme on Android and is a
-				// plain path elsewhere.
-				sourceFilePath = (Application.streamingAssetsPath.Contains("://") ? "" : "file://") + Application.streamingAssetsPath + "/" + sourceFilePath;
+				sourceFilePath = GetStreamingAssetUrl(sourceFilePath);
 
 				var dbCon = new WWW(sourceFilePath);							
 				// Yielding the WWW pauses this coroutine until the load finishes, so the bytes
@@ -391,14 +396,7 @@ namespace Zentabex
 		/// databases. The connection string is kept in the connection field.
 		/// </summary>
 		private void OpenDB (string databaseFile){
-			string filePath = string.Empty;
-			if (Application.platform == RuntimePlatform.Android) {
-				filePath = Application.persistentDataPath + "/" + databaseFile;
-			} else {		
-				filePath = Application.persistentDataPath + "/" + databaseFile;
-			}
-
-			connection = "URI=file:" + filePath;
+			connection = GetConStr (databaseFile);
 			
 			Debug.Log ("Stablishing connection to: " + connection);
 			dbcon = new SqliteConnection(connection);
@@ -568,17 +566,10 @@ namespace Zentabex
 
 			#region DataSet
 		/// <summary>
-		/// Uses the same path as OpenDB: persistentDataPath, where InitCo copies and patches the
-		/// databases.
+		/// OpenDB uses it too: persistentDataPath, where InitCo copies and patches the databases.
 		/// </summary>
 		public static string GetConStr (string databaseFile){
-			string connection = string.Empty;
-			if (Application.platform == RuntimePlatform.Android) {
-				connection = "URI=file:" + Application.persistentDataPath + "/" + databaseFile;	
-			} else {
-				connection = "URI=file:" + Application.persistentDataPath + "/" + databaseFile;
-			}	
-			return connection;
+			return "URI=file:" + Application.persistentDataPath + "/" + databaseFile;
 		}
 		/// <summary>
 		/// Each result set becomes a DataTable whose columns take their names and types from the
