@@ -62,7 +62,7 @@ public class ObjectManager : MonoBehaviour
             return;
         }
         //블럭위에 둘라면 생성금지
-        if(pm.mm.map.terrain[grid.x, grid.y] < 9)
+        if(pm.mm.map.terrain[grid.x, grid.y] < (int)TileType.land)
         {
             Vector3 position = pm.mm.GetPositionFromMapNode(grid);
 
@@ -353,7 +353,7 @@ public class ObjectManager : MonoBehaviour
             }
 
 
-            int sectorIndex = grid.y / 10;
+            int sectorIndex = grid.y / Map.sectorHeight;
             target.transform.SetParent(pm.mm.objectsSectorList[sectorIndex]);
 
             if (target != null)

@@ -401,23 +401,23 @@ public class PlayManager : MonoBehaviour
     {
         Debug.Log("PM.ClearGame()");
         int difficulty = (int)GameManager.Instance.GetGameDifficulty();
-        if (difficulty == 1)
+        if (difficulty == (int)GameDifficulty.normal)
         {
             GPGSManager.Instance.Achievement("ACHIEVEMENT_ID_CLEAR_DIFFICULTY_1", 100.0f);
-            if (RepositoryManager.Instance.GetStageHistory(1) < 2)
+            if (RepositoryManager.Instance.GetStageHistory(1) < (int)GameDifficulty.nightmare)
             {
-                RepositoryManager.Instance.SetStageHistory(1, 2);
+                RepositoryManager.Instance.SetStageHistory(1, (int)GameDifficulty.nightmare);
             }
         }
-        else if(difficulty ==2)
+        else if(difficulty == (int)GameDifficulty.nightmare)
         {
             GPGSManager.Instance.Achievement("ACHIEVEMENT_ID_CLEAR_DIFFICULTY_2", 100.0f);
-            if (RepositoryManager.Instance.GetStageHistory(1) < 3)
+            if (RepositoryManager.Instance.GetStageHistory(1) < (int)GameDifficulty.hell)
             {
-                RepositoryManager.Instance.SetStageHistory(1, 3);
+                RepositoryManager.Instance.SetStageHistory(1, (int)GameDifficulty.hell);
             }
         }
-        else if (difficulty == 3)
+        else if (difficulty == (int)GameDifficulty.hell)
         {
             GPGSManager.Instance.Achievement("ACHIEVEMENT_ID_CLEAR_DIFFICULTY_3", 100.0f);
         }
