@@ -258,7 +258,6 @@ public class MapManager : MonoBehaviour
 	/// <param name="seed">Seed.</param>
 	private void AddGoldItemToObjectsData(StageModel stageData, string seed)
 	{
-		var seedValue = seed.ToString().GetHashCode();
 		var sectorCount = (stageData.mapHeight + Map.sectorHeight * 2) / Map.sectorHeight;
 		for (int i = 0; i < sectorCount; ++i)
 		{
@@ -302,7 +301,6 @@ public class MapManager : MonoBehaviour
 	/// <param name="seed">Seed.</param>
 	private void AddItemToObjectsData(StageModel stageData, string seed, string objectId, int minNumber, int maxNumber)
 	{
-		var seedValue = seed.ToString().GetHashCode();
 		var sectorCount = (stageData.mapHeight + Map.sectorHeight * 2) / Map.sectorHeight;
 		for (int i = 0; i < sectorCount; ++i)
 		{
@@ -347,7 +345,6 @@ public class MapManager : MonoBehaviour
 	/// <param name="seed">Seed.</param>
 	private void AddBoxToObjectData(StageModel stageData, string seed)
 	{
-		var seedValue = seed.ToString().GetHashCode();
 		var sectorCount = (stageData.mapHeight + Map.sectorHeight * 2) / Map.sectorHeight;
 		for (int i = 0; i < sectorCount; ++i)
 		{
@@ -398,7 +395,6 @@ public class MapManager : MonoBehaviour
 		objData.objectType = MapObjectType.enemy;
 		objData.generalParam1 = "boss";
 		map.SetObjectPropertyToObjectPropertyDic(new MapNode(4, 9), objData);
-		var seedValue = seed.ToString().GetHashCode();
 		var sectorCount = (stageData.mapHeight + Map.sectorHeight * 2) / Map.sectorHeight;
 		for (int i = 0; i < sectorCount; ++i)
 		{
@@ -446,7 +442,6 @@ public class MapManager : MonoBehaviour
 	/// <param name="seed">Seed.</param>
 	private void AddShrineToObjectsData(StageModel stageData, string seed)
 	{
-		var seedValue = seed.ToString().GetHashCode();
 		var maxCount = 0;
 		var adventureShrineCount = 3;
 		var currentShrineCount = 0;
@@ -490,8 +485,7 @@ public class MapManager : MonoBehaviour
 			{
 				map.SetObjectData(new MapNode(randomX, randomY), MapObjectType.nonstandable);
 				var objData = new ObjectProperty();
-				var objectId = "shrine";
-				objData.objectId = objectId;
+				objData.objectId = "shrine";
 				objData.objectType = MapObjectType.nonstandable;
 				objData.direction = Direction.Down;
 				map.SetObjectPropertyToObjectPropertyDic(new MapNode(randomX, randomY), objData);

@@ -67,7 +67,7 @@ public class ObjectManager : MonoBehaviour
             Vector3 position = pm.mm.GetPositionFromMapNode(grid);
 
             GameObject go = RepositoryManager.Instance.fieldObjectDictionary[op.objectId];
-            GameObject target = Instantiate(go, position, Quaternion.identity) as GameObject;
+            GameObject target = Instantiate(go, position, Quaternion.identity);
 
             Direction direction = Direction.Random;
 

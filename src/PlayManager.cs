@@ -506,7 +506,7 @@ public class PlayManager : MonoBehaviour
                 foreach (GameObject go in glist)
                 {
                     Entity entity = go.GetComponent<Entity>();
-                    if ((FieldItem)go.GetComponent<FieldItem>())
+                    if (go.GetComponent<FieldItem>())
                     {
                         FieldItem fieldItem = go.GetComponent<FieldItem>();
                         if (fieldItem.isCraftItem == false)
@@ -518,40 +518,40 @@ public class PlayManager : MonoBehaviour
                             listObjectData.Add(new SaveObjectData(MapObjectType.craft, entity.mapNode, entity.direction, fieldItem.itemId, false, fieldItem.durability, fieldItem.quantity, 0f, "", ""));
                         }
                     }
-                    else if ((FieldThing)go.GetComponent<FieldThing>())
+                    else if (go.GetComponent<FieldThing>())
                     {
                         FieldThing fieldThing = go.GetComponent<FieldThing>();
-                        if ((Chest)go.GetComponent<Chest>())
+                        if (go.GetComponent<Chest>())
                         {
                             Chest chest = go.GetComponent<Chest>();
                             listObjectData.Add(new SaveObjectData(MapObjectType.nonstandable, entity.mapNode, entity.direction, fieldThing.thingId, false, 0, 0, 0f, chest.contents, ""));
                         }
-                        else if ((Box)go.GetComponent<Box>())
+                        else if (go.GetComponent<Box>())
                         {
                             Box box = go.GetComponent<Box>();
                             listObjectData.Add(new SaveObjectData(MapObjectType.nonstandable, entity.mapNode, entity.direction, fieldThing.thingId, false, 0, 0, 0f, box.contents, ""));
                         }
-                        else if ((Zentabex.Tree)go.GetComponent<Zentabex.Tree>())
+                        else if (go.GetComponent<Zentabex.Tree>())
                         {
                             Zentabex.Tree tree = go.GetComponent<Zentabex.Tree>();
                             listObjectData.Add(new SaveObjectData(MapObjectType.nonstandable, entity.mapNode, entity.direction, fieldThing.thingId, false, tree.health, 0, 0f, tree.contents, ""));
                         }
-                        else if ((Rock)go.GetComponent<Rock>())
+                        else if (go.GetComponent<Rock>())
                         {
                             Rock rock = go.GetComponent<Rock>();
                             listObjectData.Add(new SaveObjectData(MapObjectType.nonstandable, entity.mapNode, entity.direction, fieldThing.thingId, false, rock.health, 0, 0f, rock.contents, ""));
                         }
-                        else if ((Sign)go.GetComponent<Sign>())
+                        else if (go.GetComponent<Sign>())
                         {
                             Sign sign = go.GetComponent<Sign>();
                             listObjectData.Add(new SaveObjectData(MapObjectType.nonstandable, entity.mapNode, entity.direction, fieldThing.thingId, false, 0, 0, 0f, sign.title, sign.message));
                         }
-                        else if ((NPC)go.GetComponent<NPC>())
+                        else if (go.GetComponent<NPC>())
                         {
                             NPC npc = go.GetComponent<NPC>();
                             listObjectData.Add(new SaveObjectData(MapObjectType.nonstandable, entity.mapNode, entity.direction, fieldThing.thingId, npc.isInteracted, 0, 0, 0f, "", ""));
                         }
-                        else if ((Door)go.GetComponent<Door>())
+                        else if (go.GetComponent<Door>())
                         {
                             bool isUpdatedDoor = false;
                             foreach (int i in updatedDoorInstanceIdList)
@@ -569,17 +569,17 @@ public class PlayManager : MonoBehaviour
                             updatedDoorInstanceIdList.Add(go.GetInstanceID());
                             Debug.Log("door instance is saved : " + go.GetInstanceID());
                         }
-                        else if ((Trap)go.GetComponent<Trap>())
+                        else if (go.GetComponent<Trap>())
                         {
                             Trap trap = go.GetComponent<Trap>();
                             listObjectData.Add(new SaveObjectData(MapObjectType.standable, entity.mapNode, entity.direction, fieldThing.thingId, false, 0, 0, trap.delay, "", ""));
                         }
-                        else if ((StageEvent)go.GetComponent<StageEvent>())
+                        else if (go.GetComponent<StageEvent>())
                         {
                             StageEvent stageEvent = go.GetComponent<StageEvent>();
                             listObjectData.Add(new SaveObjectData(MapObjectType.standable, entity.mapNode, entity.direction, fieldThing.thingId, false, 0, 0, 0f, stageEvent.message, ""));
                         }
-                        else if ((Shrine)go.GetComponent<Shrine>())
+                        else if (go.GetComponent<Shrine>())
                         {
                             Shrine shrine = go.GetComponent<Shrine>();
                             listObjectData.Add(new SaveObjectData(MapObjectType.nonstandable, entity.mapNode, entity.direction, fieldThing.thingId, shrine.isInteracted, 0, 0, 0f, "", ""));
