@@ -116,7 +116,7 @@ public class MapManager : MonoBehaviour
 			{
 				var worldPoint = new Vector3(x + 0.5f, 0f, top.z - y - 0.5f);
 
-				var isTerrain =
+				var isWalkable =
 					pm.mm.map.terrain[x, y] < (int) TileType.land &&
 					(pm.mm.map.objects[x, y] == (int) TileType.road ||
 					pm.mm.map.objects[x, y] == (int) MapObjectType.standable ||
@@ -125,7 +125,7 @@ public class MapManager : MonoBehaviour
 					pm.mm.map.objects[x, y] == (int) TileType.bridge
 					);
 
-				var isCraft = pm.mm.map.terrain[x, y] < (int) TileType.wall &&
+				var isFlyable = pm.mm.map.terrain[x, y] < (int) TileType.wall &&
 				              (pm.mm.map.objects[x, y] == (int) TileType.road ||
 				               pm.mm.map.objects[x, y] == (int) MapObjectType.standable ||
 				               pm.mm.map.objects[x, y] == (int) MapObjectType.item ||
@@ -135,8 +135,8 @@ public class MapManager : MonoBehaviour
 
 
 				grid[x, y] = new Node(
-					isTerrain,
-					isCraft,
+					isWalkable,
+					isFlyable,
 					worldPoint,
 					x,
 					y
@@ -398,8 +398,8 @@ public class MapManager : MonoBehaviour
 		var sectorCount = (stageData.mapHeight + Map.sectorHeight * 2) / Map.sectorHeight;
 		for (int i = 0; i < sectorCount; ++i)
 		{
-			var randomCount = stageData.enemyCount;
-			for (int j = 0; j < randomCount;)
+			var enemyCount = stageData.enemyCount;
+			for (int j = 0; j < enemyCount;)
 			{
 				if (i == sectorCount - 1)
 				{
@@ -442,36 +442,36 @@ public class MapManager : MonoBehaviour
 	/// <param name="seed">Seed.</param>
 	private void AddShrineToObjectsData(StageModel stageData, string seed)
 	{
-		var maxCount = 0;
+		var attemptCount = 0;
 		var adventureShrineCount = 3;
 		var currentShrineCount = 0;
 		var shrineList = new List<MapNode>();
 		while (currentShrineCount < adventureShrineCount)
 		{
-			if (maxCount >= 50)
+			if (attemptCount >= 50)
 			{
 				break;
 			}
 
-			maxCount++;
+			attemptCount++;
 
 			var randomX = prng.Next(1, stageData.mapWidth - 1);
 			var randomY = prng.Next(Map.sectorHeight + 1, map.height - Map.sectorHeight - 1);
 
 			if (shrineList.Count > 0)
 			{
-				var isOverlaped = false;
+				var isOverlapped = false;
 				for (int i = 0; i < shrineList.Count; ++i)
 				{
 					var length = Mathf.Abs(shrineList[i].x - randomX) + Mathf.Abs(shrineList[i].y - randomY);
 					if (length < 10)
 					{
-						isOverlaped = true;
+						isOverlapped = true;
 						break;
 					}
 				}
 
-				if (isOverlaped)
+				if (isOverlapped)
 				{
 					continue;
 				}
@@ -580,15 +580,15 @@ public class MapManager : MonoBehaviour
 	{
 		for (int i = 0; i < sectorNumbers.Length; ++i)
 		{
-			var rn = sectorNumbers[i];
-			RenderTerrain(rn, rn);
-			objectsSectorList[rn].gameObject.SetActive(true);
-			enemySectorList[rn].gameObject.SetActive(true);
+			var sectorNumber = sectorNumbers[i];
+			RenderTerrain(sectorNumber, sectorNumber);
+			objectsSectorList[sectorNumber].gameObject.SetActive(true);
+			enemySectorList[sectorNumber].gameObject.SetActive(true);
 
-			var enemies = enemySectorList[rn].GetComponentsInChildren<Enemy>();
-			foreach (var item in enemies)
+			var enemies = enemySectorList[sectorNumber].GetComponentsInChildren<Enemy>();
+			foreach (var enemy in enemies)
 			{
-				item.StartThink();
+				enemy.StartThink();
 			}
 		}
 	}
@@ -601,10 +601,10 @@ public class MapManager : MonoBehaviour
 	{
 		for (int i = 0; i < sectorNumbers.Length; ++i)
 		{
-			var rn = sectorNumbers[i];
-			DerenderTerrain(rn);
-			objectsSectorList[rn].gameObject.SetActive(false);
-			enemySectorList[rn].gameObject.SetActive(false);
+			var sectorNumber = sectorNumbers[i];
+			DerenderTerrain(sectorNumber);
+			objectsSectorList[sectorNumber].gameObject.SetActive(false);
+			enemySectorList[sectorNumber].gameObject.SetActive(false);
 		}
 	}
 
@@ -985,9 +985,9 @@ public class MapManager : MonoBehaviour
 	/// Gets the position from map node.
 	/// </summary>
 	/// <returns>The position from map node.</returns>
-	/// <param name="grid">Map node.</param>
-	public Vector3 GetPositionFromMapNode(MapNode grid)
+	/// <param name="mapNode">Map node.</param>
+	public Vector3 GetPositionFromMapNode(MapNode mapNode)
 	{
-		return new Vector3(grid.x + 0.5f, 0, map.height - grid.y - 0.5f);
+		return new Vector3(mapNode.x + 0.5f, 0, map.height - mapNode.y - 0.5f);
 	}
 }

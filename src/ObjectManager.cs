@@ -521,15 +521,15 @@ public class ObjectManager : MonoBehaviour
         }
     }
 
-    public void UpdageCraftItemMessage()
+    public void UpdateCraftItemMessage()
     {
-        var controllers = Resources.FindObjectsOfTypeAll(typeof(FieldItem)) as FieldItem[];
-        for(int i = 0; i < controllers.Length; i++)
+        var fieldItems = Resources.FindObjectsOfTypeAll(typeof(FieldItem)) as FieldItem[];
+        for(int i = 0; i < fieldItems.Length; i++)
         {
-            if (controllers[i].isCraftItem)
+            if (fieldItems[i].isCraftItem)
             {
-                ItemModel im = RepositoryManager.Instance.itemDictionary[controllers[i].itemId];
-                im.stats = RepositoryManager.Instance.GetItemStats(controllers[i].itemId);
+                ItemModel im = RepositoryManager.Instance.itemDictionary[fieldItems[i].itemId];
+                im.stats = RepositoryManager.Instance.GetItemStats(fieldItems[i].itemId);
                 string balanceColor;
                 string balanceText;
                 if (ScoreManager.Instance.GetCoinBalance() >= im.price)
@@ -542,7 +542,7 @@ public class ObjectManager : MonoBehaviour
                 }
                 balanceText = "<color=" + balanceColor + "><size=30>" + im.price.ToString() + " " + LanguageManager.Instance.GetTranslate("ui_coin") + "</size></color>";
                 string itemInfoText = "<size=30>" + im.itemSimpleDesc + "</size>";
-                controllers[i].Speak(balanceText, itemInfoText, true);
+                fieldItems[i].Speak(balanceText, itemInfoText, true);
             }
         }
     }

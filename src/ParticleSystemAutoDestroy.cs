@@ -28,14 +28,14 @@ public class ParticleSystemAutoDestroy : MonoBehaviour
 
     public void SmokeEffect()
     {
-        ParticleSystem.Particle[] selfParticleCount = new ParticleSystem.Particle[2];
-        particle.GetParticles( selfParticleCount );
+        ParticleSystem.Particle[] particles = new ParticleSystem.Particle[2];
+        particle.GetParticles( particles );
 
         // GetParticles fills only as many slots as there are live particles, so with none alive
         // slot 0 keeps its default and the smoke appears at this object's position. The position
         // is rotated and offset here, which treats it as local to this object.
-        Vector3 rotation90 = this.gameObject.transform.rotation * selfParticleCount[0].position;
-        Vector3 position = this.gameObject.transform.position + rotation90; 
+        Vector3 rotatedOffset = this.gameObject.transform.rotation * particles[0].position;
+        Vector3 position = this.gameObject.transform.position + rotatedOffset; 
 
         ParticleSystem instantiatedSmoke = Instantiate(smoke, position, Quaternion.identity);
         Destroy(instantiatedSmoke.gameObject, instantiatedSmoke.main.startLifetimeMultiplier * 2);

@@ -40,7 +40,7 @@ public class PlayManager : MonoBehaviour
 	public string lastHitFrom;
 	[System.NonSerialized]
 	public bool clearEvent = false;
-	bool gameOverExcuted = false;
+	bool gameOverExecuted = false;
 	[System.NonSerialized]
 	public bool isAdRunning = false;
 	public Light sun;
@@ -325,8 +325,8 @@ public class PlayManager : MonoBehaviour
             GameManager.Instance.currentStageNumber = -nextStageData.actNumber;
             GameManager.Instance.nextBattleStageNumber = nextStageNumber;
 
-            StageModel fakeStageData = RepositoryManager.Instance.stageDictionary[-nextStageData.actNumber];
-            ThemeInfo themeData = RepositoryManager.Instance.themeDictionary[fakeStageData.theme];
+            StageModel townStageData = RepositoryManager.Instance.stageDictionary[-nextStageData.actNumber];
+            ThemeInfo themeData = RepositoryManager.Instance.themeDictionary[townStageData.theme];
             this.pum.SetTriggerFader("fadeout", themeData.themeColor);
             GameManager.Instance.isTownStage = true;
         }
@@ -384,16 +384,16 @@ public class PlayManager : MonoBehaviour
 	{
         Debug.Log("PM.GameOver()");
 
-        if (this.gameOverExcuted == false)
+        if (this.gameOverExecuted == false)
 		{
             SaveManager.Instance.RemoveSave();
-            this.gameOverExcuted = true;
+            this.gameOverExecuted = true;
             SoundManager.Instance.Play("gameover");
             this.prm.player.animator.SetTrigger("dead");
             this.cc.GameOver();
 
-            int random = Random.Range(0, this.tombStones.Length);
-            Instantiate(this.tombStones[random], this.mm.GetPositionFromMapNode(this.prm.player.mapNode), Quaternion.identity);
+            int tombStoneIndex = Random.Range(0, this.tombStones.Length);
+            Instantiate(this.tombStones[tombStoneIndex], this.mm.GetPositionFromMapNode(this.prm.player.mapNode), Quaternion.identity);
         }
 	}
 
@@ -502,8 +502,8 @@ public class PlayManager : MonoBehaviour
         {
             foreach (int y in this.om.spawnedObjectDic[x].Keys)
             {
-                List<GameObject> glist = this.om.spawnedObjectDic[x][y];
-                foreach (GameObject go in glist)
+                List<GameObject> goList = this.om.spawnedObjectDic[x][y];
+                foreach (GameObject go in goList)
                 {
                     Entity entity = go.GetComponent<Entity>();
                     if (go.GetComponent<FieldItem>())
@@ -554,9 +554,9 @@ public class PlayManager : MonoBehaviour
                         else if (go.GetComponent<Door>())
                         {
                             bool isUpdatedDoor = false;
-                            foreach (int i in updatedDoorInstanceIdList)
+                            foreach (int instanceId in updatedDoorInstanceIdList)
                             {
-                                if (i == go.GetInstanceID())
+                                if (instanceId == go.GetInstanceID())
                                 {
                                     isUpdatedDoor = true;
                                     continue;

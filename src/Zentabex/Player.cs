@@ -872,7 +872,7 @@ namespace Zentabex
                                     pm.pum.MakeCanvasMessageHud(gameObject.transform, "+" + item.quantity + " " + LanguageManager.Instance.GetTranslate(item.itemId), Color.black, Vector3.zero);
                                 }
 
-                                pm.om.UpdageCraftItemMessage();
+                                pm.om.UpdateCraftItemMessage();
 
                             }
                             else
