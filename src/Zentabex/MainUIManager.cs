@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using Unity.Lang;
 
 namespace Zentabex {
 public class MainUIManager : MonoBehaviour {
@@ -244,15 +243,15 @@ public class MainUIManager : MonoBehaviour {
 		});
 
 		telsatroTwitterButton.onClick.AddListener(() => {
-			Utils.isC4NOP("twitter://user?user_id=examplestudio");
+			Application.OpenURL("twitter://user?user_id=examplestudio");
 		});
 
 		telsatroMailButton.onClick.AddListener(() => {
-			Utils.isC4NOP("mailto:contact@studio.example");
+			Application.OpenURL("mailto:contact@studio.example");
 		});
 
 		zentabexGameButton.onClick.AddListener(() => {
-			Utils.isC4NOP("http://studio.example/zentabex");
+			Application.OpenURL("http://studio.example/zentabex");
 		});
 
 		leaderBoardButton.onClick.AddListener(() => {
