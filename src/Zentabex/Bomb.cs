@@ -90,12 +90,12 @@ namespace Zentabex
         {
             for (int i = 0; i < attackGrid.Count; i++)
             {
-                if(map.terrain[attackGrid[i].x, attackGrid[i].y] < 9)
+                if(map.terrain[attackGrid[i].x, attackGrid[i].y] < (int)TileType.land)
                 {
                     Vector3 effectPosition = pm.mm.GetPositionFromMapNode(attackGrid[i]);
                     GameObject bombEffect = Instantiate(bombEffectWithGroundBurnt, effectPosition, Quaternion.identity);
                 }
-                else if(map.terrain[attackGrid[i].x, attackGrid[i].y] < 17)
+                else if(map.terrain[attackGrid[i].x, attackGrid[i].y] < (int)TileType.wall)
                 {
                     Vector3 effectPosition = pm.mm.GetPositionFromMapNode(attackGrid[i]);
                     GameObject bombEffect = Instantiate(bombEffectWithoutGroundBurnt, effectPosition, Quaternion.identity);

@@ -131,7 +131,7 @@ namespace Zentabex
 
             this.contents = contents;
 
-            currentSectorIndex = grid.y / 10;
+            currentSectorIndex = grid.y / Map.sectorHeight;
         }
 
         IEnumerator Think ()
@@ -560,7 +560,7 @@ namespace Zentabex
 
         public override void OnCharacterMoveCompleteAlways()
         {
-            int nextSectorIndex = mapNode.y / 10;
+            int nextSectorIndex = mapNode.y / Map.sectorHeight;
             if(currentSectorIndex != nextSectorIndex)
             {
                 currentSectorIndex = nextSectorIndex;

@@ -164,18 +164,17 @@ namespace Zentabex{
 			}
 
 			//enemy setting update using inGame-difficulty
-			int igd = (int)gameDifficulty;
-			// Difficulty 1 keeps base stats, 2 doubles and 3 quadruples health and attack; bosses
-			// then get +4, e.g. base 5 on difficulty 3 gives 24. Any other value leaves stats
+			// Normal keeps base stats, nightmare doubles and hell quadruples health and attack; bosses
+			// then get +4, e.g. base 5 on hell gives 24. Any other value leaves stats
 			// unscaled and the boss flag unset.
-			if(igd == 1){
+			if(gameDifficulty == GameDifficulty.normal){
 				if(op.generalParam1 != null && op.generalParam1.Equals("boss") == true){
 					enemy.isBoss = true;
 					enemy.startingHealth += 4; //boss extra health
 					enemy.health = enemy.startingHealth;
 					enemy.MakeHealthHUD(true); //kr: 보스는 무조건 healthHUD 필요함
 				}
-			}else if(igd == 2){
+			}else if(gameDifficulty == GameDifficulty.nightmare){
 				enemy.startingHealth = enemy.startingHealth * 2;
 				enemy.health = enemy.startingHealth;
 				enemy.data.attack = enemy.data.attack * 2;
@@ -186,7 +185,7 @@ namespace Zentabex{
 					enemy.health = enemy.startingHealth;
 					enemy.MakeHealthHUD(true); //kr: 보스는 무조건 healthHUD 필요함
 				}
-			}else if(igd == 3){
+			}else if(gameDifficulty == GameDifficulty.hell){
 				enemy.startingHealth = enemy.startingHealth * 4;
 				enemy.health = enemy.startingHealth;
 				enemy.data.attack = enemy.data.attack * 4;	
@@ -216,7 +215,7 @@ namespace Zentabex{
 			spawnedEnemyList.Add(enemy);
 			pm.mm.map.SetObjectData(grid, MapObjectType.enemy);
 			// Enemies are grouped in sectors by map row, e.g. y = 25 goes to sector 2.
-			int seed = grid.y / 10;
+			int seed = grid.y / Map.sectorHeight;
 			enemyGo.transform.SetParent(pm.mm.enemySectorList[seed]);
 		}
 

@@ -91,7 +91,7 @@ namespace Zentabex
                 enemyButtonList.Add(enemyButton);
             }
 
-            UpdateEnemyStatistics(enemyList.Count, enemyCount, enemyList.Count * 3, starCount);
+            UpdateEnemyStatistics(enemyList.Count, enemyCount, enemyList.Count * (int)GameDifficulty.hell, starCount);
         }
 
         private void UpdateEnemyInfo(EnemyModel enemyData)

@@ -562,9 +562,9 @@ namespace Zentabex
             //플레이어 이동
             if (_targetX >= 0 && _targetX < pm.mm.map.width && _targetY >= 0 && _targetY < pm.mm.map.height)
             {
-                if (pm.mm.map.terrain[_targetX, _targetY] < 9)
+                if (pm.mm.map.terrain[_targetX, _targetY] < (int)TileType.land)
                 {
-                    if (pm.mm.map.objects[_targetX, _targetY] == 24)
+                    if (pm.mm.map.objects[_targetX, _targetY] == (int)MapObjectType.empty)
                     {
                         pm.mm.map.SetObjectData(new MapNode(mapNode.x, mapNode.y), MapObjectType.empty);
                         pm.mm.map.SetObjectData(new MapNode(_targetX, _targetY), MapObjectType.player);
@@ -572,7 +572,7 @@ namespace Zentabex
                         RotateBody(_direction, rotationDuration, true, false);
                         return;
                     }
-                    else if (pm.mm.map.objects[_targetX, _targetY] == 28)
+                    else if (pm.mm.map.objects[_targetX, _targetY] == (int)MapObjectType.standable)
                     {
                         pm.mm.map.SetObjectData(new MapNode(mapNode.x, mapNode.y), MapObjectType.empty);
                         pm.mm.map.SetObjectData(new MapNode(_targetX, _targetY), MapObjectType.player);
@@ -580,7 +580,7 @@ namespace Zentabex
                         RotateBody(_direction, rotationDuration, true, false);
                         return;
                     }
-                    else if (pm.mm.map.objects[_targetX, _targetY] == 29)
+                    else if (pm.mm.map.objects[_targetX, _targetY] == (int)MapObjectType.item)
                     {
                         pm.mm.map.SetObjectData(new MapNode(mapNode.x, mapNode.y), MapObjectType.empty);
                         pm.mm.map.SetObjectData(new MapNode(_targetX, _targetY), MapObjectType.player);
@@ -588,7 +588,7 @@ namespace Zentabex
                         RotateBody(_direction, rotationDuration, true, false);
                         return;
                     }
-                    else if (pm.mm.map.objects[_targetX, _targetY] == 30)
+                    else if (pm.mm.map.objects[_targetX, _targetY] == (int)MapObjectType.craft)
                     {
                         pm.mm.map.SetObjectData(new MapNode(mapNode.x, mapNode.y), MapObjectType.empty);
                         pm.mm.map.SetObjectData(new MapNode(_targetX, _targetY), MapObjectType.player);
@@ -603,12 +603,12 @@ namespace Zentabex
                     MovePlayer(new MapNode(mapNode.x, mapNode.y), new MapNode(mapNode.x, mapNode.y), false, true);
                     RotateBody(_direction, rotationDuration, true, false);
                 }
-                else if (pm.mm.map.terrain[_targetX, _targetY] < 9 && pm.mm.map.objects[_targetX, _targetY] == 27) //물 위에 떠있는 돌
+                else if (pm.mm.map.terrain[_targetX, _targetY] < (int)TileType.land && pm.mm.map.objects[_targetX, _targetY] == (int)MapObjectType.nonstandable) //물 위에 떠있는 돌
                 {
                     MovePlayer(new MapNode(mapNode.x, mapNode.y), new MapNode(mapNode.x, mapNode.y), false, true);
                     RotateBody(_direction, rotationDuration, true, false);
                 }
-                else if (pm.mm.map.objects[_targetX, _targetY] == 26) //적
+                else if (pm.mm.map.objects[_targetX, _targetY] == (int)MapObjectType.enemy) //적
                 {
                     MovePlayer(new MapNode(mapNode.x, mapNode.y), new MapNode(mapNode.x, mapNode.y), false, true);
                     RotateBody(_direction, rotationDuration, true, false);
@@ -633,8 +633,8 @@ namespace Zentabex
 
             int _currentStageNumber = GameManager.Instance.currentStageNumber;
             StageModel _stageData = RepositoryManager.Instance.GetStageData(_currentStageNumber);
-            int _beforeMapChunkY = beforeMapNode.y / 10;
-            int _afterMapChunkY = afterMapNode.y / 10;
+            int _beforeMapChunkY = beforeMapNode.y / Map.sectorHeight;
+            int _afterMapChunkY = afterMapNode.y / Map.sectorHeight;
             if (_beforeMapChunkY != _afterMapChunkY)
             {
                 pm.mm.RenderTerrains(afterMapNode.y, _stageData);
@@ -1193,16 +1193,16 @@ namespace Zentabex
                 {
                     if (!_weapon.isMultipleHit)
                     {
-                        if (pm.mm.map.objects[gridInfo.x, gridInfo.y] == 27)//투사체 방어
+                        if (pm.mm.map.objects[gridInfo.x, gridInfo.y] == (int)MapObjectType.nonstandable)//투사체 방어
                         {
                             return false;
                         }
-                        else if (pm.mm.map.objects[gridInfo.x, gridInfo.y] == 26)//적
+                        else if (pm.mm.map.objects[gridInfo.x, gridInfo.y] == (int)MapObjectType.enemy)//적
                             return true;
                     }
                     else
                     {
-                        if (pm.mm.map.objects[gridInfo.x, gridInfo.y] == 26)//적
+                        if (pm.mm.map.objects[gridInfo.x, gridInfo.y] == (int)MapObjectType.enemy)//적
                             return true;
                     }
                 }
@@ -1320,9 +1320,9 @@ namespace Zentabex
                 foreach (MapNode mapNode in _grid)
                 {
                     _tempGrid.Add(mapNode);
-                    if (map.objects[mapNode.x, mapNode.y] == 26)
+                    if (map.objects[mapNode.x, mapNode.y] == (int)MapObjectType.enemy)
                         break;
-                    else if (map.objects[mapNode.x, mapNode.y] == 27)
+                    else if (map.objects[mapNode.x, mapNode.y] == (int)MapObjectType.nonstandable)
                         break;
                 }
 
@@ -1432,21 +1432,21 @@ namespace Zentabex
 
             if (_gridInfo.x >= 0 && _gridInfo.x <= pm.mm.map.width - 1 && _gridInfo.y >= 0 && _gridInfo.y <= pm.mm.map.height - 1)
             {
-                if (pm.mm.map.terrain[_gridInfo.x, _gridInfo.y] < 9)
+                if (pm.mm.map.terrain[_gridInfo.x, _gridInfo.y] < (int)TileType.land)
                 {
-                    if (pm.mm.map.objects[_gridInfo.x, _gridInfo.y] == 24)//잔디
+                    if (pm.mm.map.objects[_gridInfo.x, _gridInfo.y] == (int)MapObjectType.empty)//잔디
                     {
                         return _gridInfo;
                     }
-                    else if (pm.mm.map.objects[_gridInfo.x, _gridInfo.y] == 28)
+                    else if (pm.mm.map.objects[_gridInfo.x, _gridInfo.y] == (int)MapObjectType.standable)
                     {
                         return _gridInfo;
                     }
-                    else if (pm.mm.map.objects[_gridInfo.x, _gridInfo.y] == 29)
+                    else if (pm.mm.map.objects[_gridInfo.x, _gridInfo.y] == (int)MapObjectType.item)
                     {
                         return _gridInfo;
                     }
-                    else if (pm.mm.map.objects[_gridInfo.x, _gridInfo.y] == 30)
+                    else if (pm.mm.map.objects[_gridInfo.x, _gridInfo.y] == (int)MapObjectType.craft)
                     {
                         return _gridInfo;
                     }

@@ -63,8 +63,8 @@ namespace Zentabex
 		public void SpawnPlayer(MapNode grid, CharacterModel characterData)
 		{
 			Debug.Log("PM.SpawnPlayer(" + characterData.characterId + ")");
-			bool isMovable = pm.mm.map.terrain[grid.x, grid.y] < 9;
-			bool isWalkableObj = pm.mm.map.objects[grid.x, grid.y] == 24 || pm.mm.map.objects[grid.x, grid.y] == 28 || pm.mm.map.objects[grid.x, grid.y] == 25;
+			bool isMovable = pm.mm.map.terrain[grid.x, grid.y] < (int)TileType.land;
+			bool isWalkableObj = pm.mm.map.objects[grid.x, grid.y] == (int)MapObjectType.empty || pm.mm.map.objects[grid.x, grid.y] == (int)MapObjectType.standable || pm.mm.map.objects[grid.x, grid.y] == (int)MapObjectType.player;
 
 			if (isMovable && isWalkableObj)
 			{

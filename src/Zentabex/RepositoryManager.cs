@@ -797,7 +797,7 @@ namespace Zentabex
                     startIndex = 0;
                 }
                 this.stageList[i].mapStartIndex = startIndex;
-                int sectorCount = this.stageList[i].mapHeight / 10;
+                int sectorCount = this.stageList[i].mapHeight / Map.sectorHeight;
                 startIndex += sectorCount;
             }
             for (int j = 0; j < this.stageList.Count; j++)
@@ -1099,7 +1099,7 @@ namespace Zentabex
             {
                 for (int m = 0; m < stageData.mapWidth; m++)
                 {
-                    objects[m, i] = 0x18;
+                    objects[m, i] = (int)MapObjectType.empty;
                 }
             }
             List<int> indexList = new List<int>();
@@ -1151,7 +1151,7 @@ namespace Zentabex
                             if (((y * stageData.mapWidth) + x) == tiledObject.index)
                             {
                                 objects[x, offsetY + y] = tiledObject.gid;
-                                if (((tiledObject.gid == 0x1a) || (tiledObject.gid == 0x1d)) || ((tiledObject.gid == 0x1b) || (tiledObject.gid == 0x1c)) || (tiledObject.gid == 0x1e))
+                                if (((tiledObject.gid == (int)MapObjectType.enemy) || (tiledObject.gid == (int)MapObjectType.item)) || ((tiledObject.gid == (int)MapObjectType.nonstandable) || (tiledObject.gid == (int)MapObjectType.standable)) || (tiledObject.gid == (int)MapObjectType.craft))
                                 {
                                     if ((tiledObject.properties != null) && ((tiledObject.properties.objectId != null) && !tiledObject.properties.objectId.Equals(string.Empty)))
                                     {

@@ -34,15 +34,15 @@ namespace Zentabex
             mam = GameObject.FindGameObjectWithTag("MainManager").GetComponent<MainManager>();
 
             int gameDifficulty = (int)GameManager.Instance.GetGameDifficulty();
-            if (gameDifficulty == 1)
+            if (gameDifficulty == (int)GameDifficulty.normal)
             {
                 ProcessGameDifficultyButton(GameDifficulty.normal);
             }
-            else if (gameDifficulty == 2)
+            else if (gameDifficulty == (int)GameDifficulty.nightmare)
             {
                 ProcessGameDifficultyButton(GameDifficulty.nightmare);
             }
-            else if (gameDifficulty == 3)
+            else if (gameDifficulty == (int)GameDifficulty.hell)
             {
                 ProcessGameDifficultyButton(GameDifficulty.hell);
             }
@@ -62,7 +62,7 @@ namespace Zentabex
                 ProcessGameDifficultyButton(GameDifficulty.hell);
             });
 
-            if (RepositoryManager.Instance.GetStageHistory(1) > 1)
+            if (RepositoryManager.Instance.GetStageHistory(1) > (int)GameDifficulty.normal)
             {
                 nightmareButton.interactable = true;
                 nightmareLockImage.enabled = false;
@@ -72,7 +72,7 @@ namespace Zentabex
                 nightmareButton.interactable = false;
             }
 
-            if (RepositoryManager.Instance.GetStageHistory(1) > 2)
+            if (RepositoryManager.Instance.GetStageHistory(1) > (int)GameDifficulty.nightmare)
             {
                 hellButton.interactable = true;
                 hellLockImage.enabled = false;

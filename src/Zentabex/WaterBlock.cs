@@ -28,34 +28,34 @@ namespace Zentabex
             downEdge.SetActive(false);
             leftEdge.SetActive(false);
 
-            if(_waterType == 1) // 1024
+            if(_waterType == (int)FillType.Filled) // 1024
             {
                 upEdge.SetActive(true);
                 rightEdge.SetActive(true);
                 downEdge.SetActive(true);
                 leftEdge.SetActive(true);
             }
-            else if (_waterType == 2) // 1030
+            else if (_waterType == (int)FillType.DeadEnd) // 1030
             {
                 rightEdge.SetActive(true);
                 downEdge.SetActive(true);
                 leftEdge.SetActive(true);
             }
-            else if (_waterType == 3) // 1028
+            else if (_waterType == (int)FillType.ThreeWay) // 1028
             {
                 rightEdge.SetActive(true);
                 leftEdge.SetActive(true);
             }
-            else if (_waterType == 4) // 1034
+            else if (_waterType == (int)FillType.Edge) // 1034
             {
                 leftEdge.SetActive(true);
                 downEdge.SetActive(true);
             }
-            else if (_waterType == 5) // 1025
+            else if (_waterType == (int)FillType.OneWayEmpty) // 1025
             {
                 upEdge.SetActive(true);
             }
-            else if (_waterType == 6) // 1031
+            else if (_waterType == (int)FillType.Empty) // 1031
             {
             
             }
