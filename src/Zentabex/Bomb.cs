@@ -93,12 +93,12 @@ namespace Zentabex
                 if(map.terrain[attackGrid[i].x, attackGrid[i].y] < (int)TileType.land)
                 {
                     Vector3 effectPosition = pm.mm.GetPositionFromMapNode(attackGrid[i]);
-                    GameObject bombEffect = Instantiate(bombEffectWithGroundBurnt, effectPosition, Quaternion.identity);
+                    Instantiate(bombEffectWithGroundBurnt, effectPosition, Quaternion.identity);
                 }
                 else if(map.terrain[attackGrid[i].x, attackGrid[i].y] < (int)TileType.wall)
                 {
                     Vector3 effectPosition = pm.mm.GetPositionFromMapNode(attackGrid[i]);
-                    GameObject bombEffect = Instantiate(bombEffectWithoutGroundBurnt, effectPosition, Quaternion.identity);
+                    Instantiate(bombEffectWithoutGroundBurnt, effectPosition, Quaternion.identity);
                 }
             }
         }

@@ -125,8 +125,7 @@ namespace Zentabex
 
             mapNodeTarget = playerEntity;
 
-            EnemyWeaponModel _weapon = new EnemyWeaponModel(data.weaponType, data.attack);
-            weapon = _weapon;
+            weapon = new EnemyWeaponModel(data.weaponType, data.attack);
             weapon.InitRange();
 
             this.contents = contents;
@@ -408,9 +407,7 @@ namespace Zentabex
             SoundManager.Instance.Play("bow_release");
 
             MapNode grid = GetInteractionGrid(direction, pm.mm.map);
-            Projectile projectile = null;
-
-            projectile = Instantiate(bowProjectile);
+            Projectile projectile = Instantiate(bowProjectile);
             if (projectile != null)
             {
                 projectile.Init(grid, direction, data.attack, 3, true, attackMask, data.enemyName);
@@ -785,7 +782,7 @@ namespace Zentabex
             else
             {
                 // 회피율
-                int ratio = (int)(((float)data.defense / 24.0f) * 50);
+                int ratio = (int)((data.defense / 24.0f) * 50);
                 if(Random.Range(0, 100) < ratio)
                 {
                     pm.pum.MakeCanvasMessageHud(gameObject.transform, LanguageManager.Instance.GetTranslate("ui_block"), Color.red, Vector3.zero);

@@ -142,7 +142,7 @@ namespace Zentabex{
 			Vector3 pos = pm.mm.GetPositionFromMapNode(grid);
             // An objectId missing from the dictionary throws KeyNotFoundException.
             GameObject go = RepositoryManager.Instance.enemyPrefabDictionary[op.objectId];
-            GameObject enemyGo = GameObject.Instantiate(go, pos, Quaternion.identity) as GameObject;
+            GameObject enemyGo = GameObject.Instantiate(go, pos, Quaternion.identity);
             Enemy enemy = enemyGo.GetComponent<Enemy>();
 			enemy.OnDeath += OnEnemyDeath;
 
@@ -227,7 +227,7 @@ namespace Zentabex{
 			//5.2 critical(10%)
 			bool isCritical = false;
 			if(from.Equals("Player")){
-				isCritical = UnityEngine.Random.Range(0, 100) < 10 && true;
+				isCritical = UnityEngine.Random.Range(0, 100) < 10;
 			}
 			
 			if(isCritical){
@@ -268,7 +268,7 @@ namespace Zentabex{
 			//5.2 critical(10%)
 			bool isCritical = false;
 			if(from.Equals("Player")){
-				isCritical = UnityEngine.Random.Range(0, 100) < 10 && true;
+				isCritical = UnityEngine.Random.Range(0, 100) < 10;
 			}
 			
 			if(isCritical){

@@ -137,8 +137,8 @@ namespace Zentabex
 
         public void UpdateEnemyStatistics(int enemyCount, int foundEnemyCount, int totalEnemyStar, int getEnemyStar)
         {
-            enemyFoundStatus.text = string.Format("发现怪物 {0}/{1} ({2}%)", foundEnemyCount, enemyCount, (int)(100f * foundEnemyCount / (float)enemyCount));
-            enemyStarStatus.text = string.Format("怪物星级 {0}/{1} ({2}%)", getEnemyStar, totalEnemyStar, (int)(100f * getEnemyStar / (float)totalEnemyStar));
+            enemyFoundStatus.text = string.Format("发现怪物 {0}/{1} ({2}%)", foundEnemyCount, enemyCount, (int)(100f * foundEnemyCount / enemyCount));
+            enemyStarStatus.text = string.Format("怪物星级 {0}/{1} ({2}%)", getEnemyStar, totalEnemyStar, (int)(100f * getEnemyStar / totalEnemyStar));
 
             if (enemyCount == foundEnemyCount)
             {

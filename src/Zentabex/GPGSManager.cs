@@ -92,8 +92,7 @@ namespace Zentabex
             {
                 // The cast holds only once Init has activated PlayGamesPlatform; bLogin is cleared
                 // only when a user was signed in.
-                PlayGamesPlatform CastedInst = ((PlayGamesPlatform)Social.Active);
-                CastedInst.SignOut();
+                ((PlayGamesPlatform)Social.Active).SignOut();
                 bLogin = false;
             }
         }

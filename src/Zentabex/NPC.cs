@@ -115,7 +115,7 @@ namespace Zentabex
 					if (pm.prm.equipmentSlots [i].itemType != ItemType.none &&
 						pm.prm.equipmentSlots [i].durability < pm.prm.equipmentSlots [i].itemData.stats.durability) {
 						
-						repairDurablity += (10 - (10 * ((float)pm.prm.equipmentSlots [i].durability / (float)pm.prm.equipmentSlots [i].itemData.stats.durability)));
+						repairDurablity += (10 - (10 * ((float)pm.prm.equipmentSlots [i].durability / pm.prm.equipmentSlots [i].itemData.stats.durability)));
 						hasEquipment = true;
 					}
 				}

@@ -308,7 +308,6 @@ namespace Zentabex
 					Debug.Log("file alreacy exist so copy is ignored : " + databaseFile);
 				}else{
 					WWW loadDB = new WWW(GetStreamingAssetUrl(databaseFile));
-					string length = loadDB.bytesDownloaded.ToString();
 					while(!loadDB.isDone) {
 					}
 					// then save to Application.persistentDataPath
@@ -578,12 +577,11 @@ namespace Zentabex
 		/// </summary>
 		public static DataSet ExecuteDataSet (string databaseFile, SqliteCommand command){
 			SqliteConnection connection = new SqliteConnection(GetConStr (databaseFile));
-			SqliteCommand cmd = command;
 			// The given command is bound to a new connection that this method opens and closes.
-			cmd.Connection = connection;
+			command.Connection = connection;
 			
 			connection.Open();
-			SqliteDataReader dr = cmd.ExecuteReader();
+			SqliteDataReader dr = command.ExecuteReader();
 			DataSet ds = new DataSet();
 			while(dr.HasRows){
 				

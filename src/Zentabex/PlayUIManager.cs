@@ -451,7 +451,6 @@ namespace Zentabex
                     hearts[i].SetImageActive(0);
                 }
             }
-            return;
         }
 
         public void AddHeartToContainer(int count)
@@ -474,7 +473,6 @@ namespace Zentabex
 
         public void RemoveHeartFromContainer(int count)
         {
-            int heartCount = hearts.Count;
             for (int i = 0; i < count; i++)
             {
                 Destroy(hearts[hearts.Count - 1].gameObject);

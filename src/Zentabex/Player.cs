@@ -59,14 +59,12 @@ namespace Zentabex
         {
             get
             {
-                int _buffedHp = startingHealth +
+                return startingHealth +
                     weapon.stats.hp +
                     tool.stats.hp +
                     armor.stats.hp +
                     shield.stats.hp +
                     helmet.stats.hp;
-
-                return _buffedHp;
             }
         }
 
@@ -74,13 +72,11 @@ namespace Zentabex
         {
             get
             {
-                int _baseAttack =  weapon.stats.attack +
+                return weapon.stats.attack +
                     tool.stats.attack +
                     armor.stats.attack +
                     shield.stats.attack +
                     helmet.stats.attack;
-
-                return _baseAttack;
             }
         }
 
@@ -139,7 +135,7 @@ namespace Zentabex
 
             if (projectile != null)
             {
-                bool isCritial = UnityEngine.Random.Range(0, 100) < 5 && true;
+                bool isCritial = UnityEngine.Random.Range(0, 100) < 5;
 
                 int attack = buffedAttack;
                 if (isCritial)
@@ -203,8 +199,7 @@ namespace Zentabex
             {
                 if (pm.prm.armorSlot.itemType == ItemType.armor)
                 {
-                    ArmorModel model = (ArmorModel)pm.prm.armorSlot.itemData;
-                    return model;
+                    return (ArmorModel)pm.prm.armorSlot.itemData;
                 }
                 else
                 {
@@ -222,8 +217,7 @@ namespace Zentabex
             {
                 if (pm.prm.shieldSlot.itemType == ItemType.shield)
                 {
-                    ShieldModel model = (ShieldModel)pm.prm.shieldSlot.itemData;
-                    return model;
+                    return (ShieldModel)pm.prm.shieldSlot.itemData;
                 }
                 else
                 {
@@ -240,8 +234,7 @@ namespace Zentabex
             {
                 if (pm.prm.helmetSlot.itemType == ItemType.helmet)
                 {
-                    HelmetModel model = (HelmetModel)pm.prm.helmetSlot.itemData;
-                    return model;
+                    return (HelmetModel)pm.prm.helmetSlot.itemData;
                 }
                 else
                 {
@@ -272,7 +265,7 @@ namespace Zentabex
 
         public void Action(TouchInput input)
         {
-            if (isPlayerAttacking || isCharacterMoving || isCharacterRotating || pm.isStageCleared || pm.pum.isCraftPanelOpend || pm.isStageCleared) return;
+            if (isPlayerAttacking || isCharacterMoving || isCharacterRotating || pm.isStageCleared || pm.pum.isCraftPanelOpend) return;
 
             int _targetX = -1;
             int _targetY = -1;
@@ -1371,7 +1364,7 @@ namespace Zentabex
                 UseEquipmentDurability(ItemType.helmet);
             }
 
-            int blockRate = (int)(((float)defense / 40f) * 50f);
+            int blockRate = (int)((defense / 40f) * 50f);
 
             if (UnityEngine.Random.Range(0, 100) < blockRate)
             {
@@ -1605,8 +1598,7 @@ namespace Zentabex
 
         private void CheckStageEvent(Map map)
         {
-            MapNode _mapNode = mapNode;
-            List<GameObject> objects = pm.om.GetObjectsFromDic(new MapNode(_mapNode.x, _mapNode.y));
+            List<GameObject> objects = pm.om.GetObjectsFromDic(new MapNode(mapNode.x, mapNode.y));
             if (objects != null)
             {
                 foreach (GameObject obj in objects)

@@ -147,8 +147,7 @@ namespace Zentabex
 
 		public void SetArmorToPlayer(ItemModel _armor)
 		{
-			GameObject equipmentPrefab = null;
-			equipmentPrefab = RepositoryManager.Instance.equipArmorDictionary[_armor.itemId];
+			GameObject equipmentPrefab = RepositoryManager.Instance.equipArmorDictionary[_armor.itemId];
 
 			ClearArmorFromPlayer();
 			if (equipmentPrefab != null)
@@ -168,8 +167,7 @@ namespace Zentabex
 
 		public void SetShieldToPlayer(ItemModel _shield)
 		{
-			GameObject equipmentPrefab = null;
-			equipmentPrefab = RepositoryManager.Instance.equipShieldDictionary[_shield.itemId];
+			GameObject equipmentPrefab = RepositoryManager.Instance.equipShieldDictionary[_shield.itemId];
 
 			ClearShieldFromPlayer();
 			if (equipmentPrefab != null)
@@ -187,8 +185,7 @@ namespace Zentabex
 
 		public void SetHelmetToPlayer(ItemModel _helmet)
 		{
-			GameObject equipmentPrefab = null;
-			equipmentPrefab = RepositoryManager.Instance.equipHelmetDictionary[_helmet.itemId];
+			GameObject equipmentPrefab = RepositoryManager.Instance.equipHelmetDictionary[_helmet.itemId];
 
 			ClearHelmetFromPlayer(false);
 			if (equipmentPrefab != null)
@@ -344,15 +341,14 @@ namespace Zentabex
 			}
 			else if (itemType == ItemType.material)
 			{
-				int i;
-				for (i = 0; i < materialSlots.Count; i++)
+				for (int i = 0; i < materialSlots.Count; i++)
 				{
 					if (materialSlots[i].itemId == itemId)
 					{
 						return i;
 					}
 				}
-				for (i = 0; i < materialSlots.Count; i++)
+				for (int i = 0; i < materialSlots.Count; i++)
 				{
 					if (materialSlots[i].itemType == ItemType.none)
 					{
@@ -590,7 +586,6 @@ namespace Zentabex
 			if (slotType == SlotType.EquipmentSlot)
 			{
 				List<Slot> currentSlots = equipmentSlots;
-				List<SlotScript> currentSlotScripts = pm.pum.equipSlots;
 				currentSlots[slotIndex].isLocked = !currentSlots[slotIndex].isLocked;
 				pm.pum.SetSlotLockState(currentSlots[slotIndex].isLocked);
 			}

@@ -29,7 +29,7 @@ namespace Zentabex
             SetDirection(_direction);
             attack = _attack;
             range = _range;
-            lifeTime = 0.13333334f * (float)range;
+            lifeTime = 0.13333334f * range;
             attackMask = _attackMask;
             from = _from;
         }

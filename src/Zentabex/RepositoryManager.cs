@@ -222,7 +222,7 @@ namespace Zentabex
             SQLiteQuery query = new SQLiteQuery(db, "select * from color");
             while (query.Step())
             {
-                Color item = new Color(((float) query.GetInteger("red")) / 255f, ((float) query.GetInteger("green")) / 255f, ((float) query.GetInteger("blue")) / 255f, ((float) query.GetInteger("alpha")) / 255f);
+                Color item = new Color(query.GetInteger("red") / 255f, query.GetInteger("green") / 255f, query.GetInteger("blue") / 255f, query.GetInteger("alpha") / 255f);
                 this.colorList.Add(item);
                 this.colorDictionary.Add(query.GetString("colorId"), item);
             }

@@ -104,9 +104,7 @@ namespace Zentabex
                 bf.Binder = new SaveDataBinder();
                 using (FileStream file = File.Open(Application.persistentDataPath + "/" + fileName, FileMode.Open))
                 {
-                    SaveData saveData = (SaveData)bf.Deserialize(file);
-
-                    return saveData;
+                    return (SaveData)bf.Deserialize(file);
                 }
             }
             else

@@ -148,7 +148,7 @@ namespace Zentabex
 			List<MapNode> attackGrids = GetAttackGrid (direction, pm.mm.map);
 
 			for (int i = 0; i < attackGrids.Count; i++) {
-				Projectile _projectile = (Projectile)Instantiate (projectile);
+				Projectile _projectile = Instantiate (projectile);
 				_projectile.Init (attackGrids [i], direction, 1, projectileRange, true, attackMask, trapName);
 
 				if (IsPlayerInSight (15)) {
