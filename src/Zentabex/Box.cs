@@ -89,25 +89,25 @@ namespace Zentabex
         {
             if (deathEffect != null)
             {
-                Quaternion body_bodyRotation = Quaternion.identity;
+                Quaternion effectRotation = Quaternion.identity;
                 if (_direction == Direction.Up)
                 {
-                    body_bodyRotation = Quaternion.Euler(0f, 0f, 0f);
+                    effectRotation = Quaternion.Euler(0f, 0f, 0f);
                 }
                 else if (_direction == Direction.Right)
                 {
-                    body_bodyRotation = Quaternion.Euler(0f, 90f, 0f);
+                    effectRotation = Quaternion.Euler(0f, 90f, 0f);
                 }
                 else if (_direction == Direction.Down)
                 {
-                    body_bodyRotation = Quaternion.Euler(0f, 180f, 0f);
+                    effectRotation = Quaternion.Euler(0f, 180f, 0f);
                 }
                 else if (_direction == Direction.Left)
                 {
-                    body_bodyRotation = Quaternion.Euler(0f, 270f, 0f);
+                    effectRotation = Quaternion.Euler(0f, 270f, 0f);
                 }
 
-                Instantiate(deathEffect, transform.position + new Vector3(0f, 0.5f, 0f), body_bodyRotation);
+                Instantiate(deathEffect, transform.position + new Vector3(0f, 0.5f, 0f), effectRotation);
             }
         }
 

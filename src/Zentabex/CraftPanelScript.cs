@@ -207,13 +207,13 @@ namespace Zentabex
 		}
 		
 		/// <summary>
-		/// When emptyContianer is true, old slots are destroyed first. One slot is then added per
+		/// When emptyContainer is true, old slots are destroyed first. One slot is then added per
 		/// item in ascending order, skipping items whose material list is null or empty. For
 		/// example, orders 3, 1 and 2 give slots in the order 1, 2, 3.
 		/// </summary>
-		void MakeItemList(List<ItemModel> itemList, Transform container, bool emptyContianer) 
+		void MakeItemList(List<ItemModel> itemList, Transform container, bool emptyContainer) 
 		{
-			if(emptyContianer) {
+			if(emptyContainer) {
 				// remove child objects
 				DestroyChildGameObject(container);
 			}

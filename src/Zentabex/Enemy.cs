@@ -614,9 +614,9 @@ namespace Zentabex
             Map map = pm.mm.map;
 
             MapNode enemyMapNode = mapNode;
-            MapNode hostMapNode = mapNodeTarget.mapNode;
+            MapNode targetMapNode = mapNodeTarget.mapNode;
 
-            MapNode directionMapNode = new MapNode(enemyMapNode.x + (enemyMapNode.x - hostMapNode.x), enemyMapNode.y + (enemyMapNode.y - hostMapNode.y));
+            MapNode directionMapNode = new MapNode(enemyMapNode.x + (enemyMapNode.x - targetMapNode.x), enemyMapNode.y + (enemyMapNode.y - targetMapNode.y));
 
             int radius = 1;
             int i, j;

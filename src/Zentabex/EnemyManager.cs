@@ -215,8 +215,8 @@ namespace Zentabex{
 			spawnedEnemyList.Add(enemy);
 			pm.mm.map.SetObjectData(grid, MapObjectType.enemy);
 			// Enemies are grouped in sectors by map row, e.g. y = 25 goes to sector 2.
-			int seed = grid.y / Map.sectorHeight;
-			enemyGo.transform.SetParent(pm.mm.enemySectorList[seed]);
+			int sectorIndex = grid.y / Map.sectorHeight;
+			enemyGo.transform.SetParent(pm.mm.enemySectorList[sectorIndex]);
 		}
 
 		/// <summary>

@@ -54,15 +54,15 @@ namespace Zentabex
             animator.SetTrigger("fadeout");
         }
 
-        public void SelectEnemyButton(EnemyButton stageButton)
+        public void SelectEnemyButton(EnemyButton enemyButton)
         {
             for (int i = 0; i < enemyButtonList.Count; i++)
             {
                 enemyButtonList[i].SetEnemyButtonActive(false);
             }
 
-            stageButton.SetEnemyButtonActive(true);
-            UpdateEnemyInfo(stageButton.enemyData);
+            enemyButton.SetEnemyButtonActive(true);
+            UpdateEnemyInfo(enemyButton.enemyData);
         }
 
         public void MakeEnemyList()
@@ -129,16 +129,16 @@ namespace Zentabex
         {
             DestroyChildGameObject(enemyWrapper);
 
-            GameObject instantiatedEnemyObject = Instantiate(questionPrefab, Vector3.zero, Quaternion.identity);
-            instantiatedEnemyObject.transform.SetParent(enemyWrapper);
-            instantiatedEnemyObject.transform.localPosition = Vector3.zero;
-            instantiatedEnemyObject.transform.localRotation = Quaternion.identity;
+            GameObject questionObject = Instantiate(questionPrefab, Vector3.zero, Quaternion.identity);
+            questionObject.transform.SetParent(enemyWrapper);
+            questionObject.transform.localPosition = Vector3.zero;
+            questionObject.transform.localRotation = Quaternion.identity;
         }
 
-        public void UpdateEnemyStatistics(int enemyCount, int foundEnemyCount, int totalEnemyStar, int getEnemyStar)
+        public void UpdateEnemyStatistics(int enemyCount, int foundEnemyCount, int totalEnemyStar, int earnedEnemyStar)
         {
             enemyFoundStatus.text = string.Format("发现怪物 {0}/{1} ({2}%)", foundEnemyCount, enemyCount, (int)(100f * foundEnemyCount / enemyCount));
-            enemyStarStatus.text = string.Format("怪物星级 {0}/{1} ({2}%)", getEnemyStar, totalEnemyStar, (int)(100f * getEnemyStar / totalEnemyStar));
+            enemyStarStatus.text = string.Format("怪物星级 {0}/{1} ({2}%)", earnedEnemyStar, totalEnemyStar, (int)(100f * earnedEnemyStar / totalEnemyStar));
 
             if (enemyCount == foundEnemyCount)
             {

@@ -18,7 +18,7 @@ namespace Zentabex
 
         public void SetDirection(Direction _direction)
         {
-            Quaternion body_bodyRotation = Quaternion.identity;
+            Quaternion bodyRotation = Quaternion.identity;
 
             if (_direction == Direction.Random)
             {
@@ -44,23 +44,23 @@ namespace Zentabex
 
             if (_direction == Direction.Up)
             {
-                body_bodyRotation = Quaternion.Euler(0f, 0f, 0f);
+                bodyRotation = Quaternion.Euler(0f, 0f, 0f);
             }
             else if (_direction == Direction.Right)
             {
-                body_bodyRotation = Quaternion.Euler(0f, 90f, 0f);
+                bodyRotation = Quaternion.Euler(0f, 90f, 0f);
             }
             else if (_direction == Direction.Down)
             {
-                body_bodyRotation = Quaternion.Euler(0f, 180f, 0f);
+                bodyRotation = Quaternion.Euler(0f, 180f, 0f);
             }
             else if (_direction == Direction.Left)
             {
-                body_bodyRotation = Quaternion.Euler(0f, 270f, 0f);
+                bodyRotation = Quaternion.Euler(0f, 270f, 0f);
             }
 
             if (body != null)
-                body.transform.rotation = body_bodyRotation;
+                body.transform.rotation = bodyRotation;
 
             this.direction = _direction;
         }

@@ -57,20 +57,20 @@ namespace Zentabex
 
         public void UpdateHealthUI(int health, int startingHealth)
         {
-            int containerIndex = health / 2; // round down 
-            int emptyHeartIndex = health % 2 == 1 ? 1 : 0; 
+            int fullHeartCount = health / 2; // round down 
+            int halfHeartCount = health % 2 == 1 ? 1 : 0; 
 
             bool hasRemainingHalfHeart = false;
 
             for (int i = 0; i < hearts.Count; i++)
             {
-                if (i < containerIndex)
+                if (i < fullHeartCount)
                 {
                     hearts[i].SetImageActive(2);
                 }
                 else
                 {
-                    if (!hasRemainingHalfHeart && emptyHeartIndex == 1)
+                    if (!hasRemainingHalfHeart && halfHeartCount == 1)
                     {
                         hearts[i].SetImageActive(1);
                         hasRemainingHalfHeart = true;

@@ -14,19 +14,19 @@ namespace Zentabex
 
 		public Text quantity;
 		
-		public void Init(ItemModel itemData, int hasQuantity, int requiredQuantity) 
+		public void Init(ItemModel itemData, int ownedQuantity, int requiredQuantity) 
 		{
 			materialImage.sprite = SpriteManager.Instance.GetSprite(itemData.itemImage);
 			materialName.text = LanguageManager.Instance.GetTranslate(itemData.itemId);
 			
-			if(hasQuantity < 0) {
+			if(ownedQuantity < 0) {
 				quantity.text = requiredQuantity.ToString();
 			}
-			else if(hasQuantity >= requiredQuantity) {
-				quantity.text = "<color=#92CE3E>" + hasQuantity.ToString() + "</color>/" + requiredQuantity.ToString();
+			else if(ownedQuantity >= requiredQuantity) {
+				quantity.text = "<color=#92CE3E>" + ownedQuantity.ToString() + "</color>/" + requiredQuantity.ToString();
 			}
 			else {
-				quantity.text = "<color=#CE3E3E>" + hasQuantity.ToString() + "</color>/" + requiredQuantity.ToString();
+				quantity.text = "<color=#CE3E3E>" + ownedQuantity.ToString() + "</color>/" + requiredQuantity.ToString();
 			}
 		}
 

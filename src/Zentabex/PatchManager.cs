@@ -362,12 +362,12 @@ namespace Zentabex
 			}else{
 				sourceFilePath = GetStreamingAssetUrl(sourceFilePath);
 
-				var dbCon = new WWW(sourceFilePath);							
+				var loadDB = new WWW(sourceFilePath);							
 				// Yielding the WWW pauses this coroutine until the load finishes, so the bytes
 				// below are complete.
-				yield return dbCon;
+				yield return loadDB;
 				
-				bytes = dbCon.bytes;
+				bytes = loadDB.bytes;
 
 				// When no bytes arrive, nothing is written and any existing target is left
 				// unchanged.
@@ -375,11 +375,11 @@ namespace Zentabex
 				{ 
 					// FileMode.Create truncates an existing file, so an old copy is replaced
 					// without being deleted first.
-					using (FileStream sourceStream = new FileStream(destFilePath,
+					using (FileStream destStream = new FileStream(destFilePath,
 					                                                FileMode.Create, 
 					                                                FileAccess.Write)) 
 						{
-						sourceStream.Write(bytes, 0, bytes.Length); 
+						destStream.Write(bytes, 0, bytes.Length); 
 						Debug.Log("Copy is complete : " + databaseFile); 
 					}
 					

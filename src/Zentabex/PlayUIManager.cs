@@ -1079,10 +1079,10 @@ namespace Zentabex
             }
         }
 
-        private void SetCounterPanelTextAs(string message1, string message2)
+        private void SetCounterPanelTextAs(string counterMessage, string subCounterMessage)
         {
-            counterText.text = message1;
-            subCounterText.text = message2;
+            counterText.text = counterMessage;
+            subCounterText.text = subCounterMessage;
         }
 
         public void UpdateKillComboUI(string message)
@@ -1134,8 +1134,8 @@ namespace Zentabex
         {
             SoundManager.Instance.Play("success");
 
-            ItemModel aisleItem = RepositoryManager.Instance.itemDictionary[itemId];
-            unlockItemImage.sprite = SpriteManager.Instance.GetSprite(aisleItem.itemImage);
+            ItemModel itemModel = RepositoryManager.Instance.itemDictionary[itemId];
+            unlockItemImage.sprite = SpriteManager.Instance.GetSprite(itemModel.itemImage);
             unlockMessage.text = string.Format(LanguageManager.Instance.GetTranslate("ui_unlockmessage"), LanguageManager.Instance.GetTranslate(itemId));
             unlockUnimator.SetTrigger("update");
         }

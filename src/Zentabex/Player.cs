@@ -135,10 +135,10 @@ namespace Zentabex
 
             if (projectile != null)
             {
-                bool isCritial = UnityEngine.Random.Range(0, 100) < 5;
+                bool isCritical = UnityEngine.Random.Range(0, 100) < 5;
 
                 int attack = buffedAttack;
-                if (isCritial)
+                if (isCritical)
                 {
                     attack += (int)(attack * 0.5f);
                     pm.pum.MakeCanvasMessageHud(pm.prm.player.transform, LanguageManager.Instance.GetTranslate("ui_critical"), Color.red, Vector3.zero);
@@ -335,7 +335,7 @@ namespace Zentabex
 
 
             bool isEnemyInRange = IsEnemyInRange(weapon, _direction, pm.mm.map);
-            ThingType thingType = IsThingFrontOfPlayer(_direction, pm.mm.map);
+            ThingType thingType = GetThingInFrontOfPlayer(_direction, pm.mm.map);
 
             //인터렉션 사물이 있을 시
             if (thingType != ThingType.none && thingType != ThingType.trap)
@@ -665,11 +665,11 @@ namespace Zentabex
             List<ObjectProperty> itemStorage = new List<ObjectProperty>();
             if (objects != null)
             {
-                foreach (GameObject object_ in objects)
+                foreach (GameObject obj in objects)
                 {
-                    if (object_ != null && object_.GetComponent<FieldItem>() != null)
+                    if (obj != null && obj.GetComponent<FieldItem>() != null)
                     {
-                        FieldItem item = object_.GetComponent<FieldItem>();
+                        FieldItem item = obj.GetComponent<FieldItem>();
 
                         //일반 아이템
                         if (!item.isCraftItem)
@@ -925,8 +925,8 @@ namespace Zentabex
         {
             if (itemType == ItemType.weapon && weapon.weaponType != WeaponType.fist)
             {
-                int _itemUsingCount = pm.prm.weaponSlot.ProcessDurability();
-                if (_itemUsingCount > 0)
+                int _remainingDurability = pm.prm.weaponSlot.ProcessDurability();
+                if (_remainingDurability > 0)
                 {
                     pm.pum.UpdateSlotDurability(pm.prm.weaponSlotIndex);
                 }
@@ -952,8 +952,8 @@ namespace Zentabex
             }
             else if (itemType == ItemType.tool && tool.toolType != ToolType.hand)
             {
-                int _itemUsingCount = pm.prm.toolSlot.ProcessDurability();
-                if (_itemUsingCount > 0)
+                int _remainingDurability = pm.prm.toolSlot.ProcessDurability();
+                if (_remainingDurability > 0)
                 {
                     pm.pum.UpdateSlotDurability(pm.prm.toolSlotIndex);
                 }
@@ -974,8 +974,8 @@ namespace Zentabex
             }
             else if (itemType == ItemType.armor && !armor.itemId.Equals("body"))
             {
-                int _itemUsingCount = pm.prm.armorSlot.ProcessDurability();
-                if (_itemUsingCount > 0)
+                int _remainingDurability = pm.prm.armorSlot.ProcessDurability();
+                if (_remainingDurability > 0)
                 {
                     pm.pum.UpdateSlotDurability(pm.prm.armorSlotIndex);
                 }
@@ -990,8 +990,8 @@ namespace Zentabex
             }
             else if (itemType == ItemType.shield && !shield.itemId.Equals("lefthand"))
             {
-                int _itemUsingCount = pm.prm.shieldSlot.ProcessDurability();
-                if (_itemUsingCount > 0)
+                int _remainingDurability = pm.prm.shieldSlot.ProcessDurability();
+                if (_remainingDurability > 0)
                 {
                     pm.pum.UpdateSlotDurability(pm.prm.shieldSlotIndex);
                 }
@@ -1006,8 +1006,8 @@ namespace Zentabex
             }
             else if (itemType == ItemType.helmet && !helmet.itemId.Equals("head"))
             {
-                int _itemUsingCount = pm.prm.helmetSlot.ProcessDurability();
-                if (_itemUsingCount > 0)
+                int _remainingDurability = pm.prm.helmetSlot.ProcessDurability();
+                if (_remainingDurability > 0)
                 {
                     pm.pum.UpdateSlotDurability(pm.prm.helmetSlotIndex);
                 }
@@ -1025,7 +1025,7 @@ namespace Zentabex
 
         public void Attack()
         {
-            ThingType thingType = IsThingFrontOfPlayer(direction, pm.mm.map);
+            ThingType thingType = GetThingInFrontOfPlayer(direction, pm.mm.map);
 
             if (thingType == ThingType.tree || thingType == ThingType.rock)
             {
@@ -1139,9 +1139,9 @@ namespace Zentabex
                     SoundManager.Instance.Play("shotgun");
                 }
 
-                List<MapNode> _interactionGrid = GetAttackGrid(weapon, direction, pm.mm.map);
-                pm.em.AttackOnGrids(_interactionGrid, false, buffedAttack, direction, weapon.isKnockBack, gameObject.tag);
-                pm.om.AttackOnGrids(_interactionGrid, buffedAttack, direction, weapon.isKnockBack, gameObject.tag);
+                List<MapNode> _attackGrid = GetAttackGrid(weapon, direction, pm.mm.map);
+                pm.em.AttackOnGrids(_attackGrid, false, buffedAttack, direction, weapon.isKnockBack, gameObject.tag);
+                pm.om.AttackOnGrids(_attackGrid, buffedAttack, direction, weapon.isKnockBack, gameObject.tag);
 
                 if (weapon.weaponType != WeaponType.fist)
                 {
@@ -1204,7 +1204,7 @@ namespace Zentabex
             return false;
         }
 
-        private ThingType IsThingFrontOfPlayer(Direction _direction, Map map)
+        private ThingType GetThingInFrontOfPlayer(Direction _direction, Map map)
         {
             MapNode gridInfo = new MapNode(0, 0);
             if (_direction == Direction.Up)

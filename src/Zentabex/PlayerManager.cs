@@ -69,8 +69,8 @@ namespace Zentabex
 			if (isMovable && isWalkableObj)
 			{
 				Vector3 spawnPos = pm.mm.GetPositionFromMapNode(grid);
-				GameObject newPlayer = RepositoryManager.Instance.fieldCharacterDictionary[characterData.characterId];
-				GameObject playerInstance = Instantiate(newPlayer, spawnPos, Quaternion.identity);
+				GameObject playerPrefab = RepositoryManager.Instance.fieldCharacterDictionary[characterData.characterId];
+				GameObject playerInstance = Instantiate(playerPrefab, spawnPos, Quaternion.identity);
 				player = playerInstance.GetComponent<Player>();
 
 				player.Init(grid, Direction.Up, characterData);
@@ -282,13 +282,13 @@ namespace Zentabex
 
 			instantSlots.Clear();
 
-			Slot newItem1 = new Slot(0, true, ItemType.potion, "potion_hp", "HP Potion", "", 0, 0);
-			newItem1.itemData = RepositoryManager.Instance.potionDictionary["potion_hp"];
-			instantSlots.Add(newItem1);
+			Slot potionInstantSlot = new Slot(0, true, ItemType.potion, "potion_hp", "HP Potion", "", 0, 0);
+			potionInstantSlot.itemData = RepositoryManager.Instance.potionDictionary["potion_hp"];
+			instantSlots.Add(potionInstantSlot);
 
-			Slot newItem2 = new Slot(1, true, ItemType.bomb, "bomb", "Bomb", "", 0, 0);
-			newItem2.itemData = RepositoryManager.Instance.bombDictionary["bomb"];
-			instantSlots.Add(newItem2);
+			Slot bombInstantSlot = new Slot(1, true, ItemType.bomb, "bomb", "Bomb", "", 0, 0);
+			bombInstantSlot.itemData = RepositoryManager.Instance.bombDictionary["bomb"];
+			instantSlots.Add(bombInstantSlot);
 
 			OpenSlots();
 		}

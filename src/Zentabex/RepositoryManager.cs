@@ -259,13 +259,13 @@ namespace Zentabex
                 string enemyId = query.GetString("enemyId");
                 EnemyModel item = new EnemyModel(query.GetInteger("order"), query.GetString("enemyId"), query.GetString("enemyName"), query.GetInteger("attack"), query.GetInteger("defense"), query.GetInteger("hp"), query.GetInteger("exp"), query.GetInteger("sight"), query.GetInteger("rewardRatio"), (EnemyAttackType) Enum.Parse(typeof(EnemyAttackType), query.GetString("attackType")), (EnemyMovementType) Enum.Parse(typeof(EnemyMovementType), query.GetString("movementType")), (EnemyRotationType) Enum.Parse(typeof(EnemyRotationType), query.GetString("rotationType")), (EnemyWeaponType) Enum.Parse(typeof(EnemyWeaponType), query.GetString("weaponType")), query.GetInteger("isFloating") == 1, query.GetInteger("isKnockBackable") == 1, query.GetInteger("isKnockBackAttack") == 1, query.GetInteger("hasDirection") == 1, query.GetInteger("hasShield") == 1);
                 List<StageItemSet> itemList = new List<StageItemSet>();
-                SQLiteQuery materialQuery = new SQLiteQuery(db, "select * from enemy_reward where enemyId=?");
-                materialQuery.Bind(enemyId);
-                while (materialQuery.Step())
+                SQLiteQuery rewardQuery = new SQLiteQuery(db, "select * from enemy_reward where enemyId=?");
+                rewardQuery.Bind(enemyId);
+                while (rewardQuery.Step())
                 {
-                    itemList.Add(new StageItemSet(materialQuery.GetString("itemId"), materialQuery.GetInteger("frequency")));
+                    itemList.Add(new StageItemSet(rewardQuery.GetString("itemId"), rewardQuery.GetInteger("frequency")));
                 }
-                materialQuery.Release();
+                rewardQuery.Release();
                 item.item = itemList;
                 this.enemyList.Add(item);
             }
@@ -582,16 +582,16 @@ namespace Zentabex
             {
                 string key = query.GetString("itemId");
                 int level = query.GetInteger("level");
-                bool flag = query.GetInteger("found") == 1;
+                bool found = query.GetInteger("found") == 1;
                 if (!this.playerItemLevelDictionary.ContainsKey(key))
                 {
                     this.playerItemLevelDictionary.Add(key, level);
-                    this.playerItemFoundDictionary.Add(key, flag);
+                    this.playerItemFoundDictionary.Add(key, found);
                 }
                 else
                 {
                     this.playerItemLevelDictionary[key] = level;
-                    this.playerItemFoundDictionary[key] = flag;
+                    this.playerItemFoundDictionary[key] = found;
                 }
             }
             query.Release();
@@ -913,13 +913,13 @@ namespace Zentabex
             {
                 string thingId = query.GetString("thingId");
                 List<StageItemSet> itemList = new List<StageItemSet>();
-                SQLiteQuery materialQuery = new SQLiteQuery(db, "select * from thing_reward where thingId=?");
-                materialQuery.Bind(thingId);
-                while (materialQuery.Step())
+                SQLiteQuery rewardQuery = new SQLiteQuery(db, "select * from thing_reward where thingId=?");
+                rewardQuery.Bind(thingId);
+                while (rewardQuery.Step())
                 {
-                    itemList.Add(new StageItemSet(materialQuery.GetString("itemId"), materialQuery.GetInteger("frequency")));
+                    itemList.Add(new StageItemSet(rewardQuery.GetString("itemId"), rewardQuery.GetInteger("frequency")));
                 }
-                materialQuery.Release();
+                rewardQuery.Release();
                 ThingModel item = new ThingModel(query.GetString("thingId"), (ThingType) Enum.Parse(typeof(ThingType), query.GetString("thingType")), query.GetInteger("rewardRatio"), itemList);
                 this.thingList.Add(item);
             }

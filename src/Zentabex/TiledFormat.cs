@@ -70,10 +70,10 @@ namespace SYNONEX
 		/// </summary>
 		public int index {
 			get {
-				int hV = x / 12;
-				int vV = (y / 12) - 1;	// index는 0부터 시작하므로 타일좌표 - 1
+				int column = x / 12;
+				int row = (y / 12) - 1;	// index는 0부터 시작하므로 타일좌표 - 1
 
-				return (vV * 10) + hV;
+				return (row * 10) + column;
 			}
 		}
 	}

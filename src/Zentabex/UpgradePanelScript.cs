@@ -163,18 +163,18 @@ namespace Zentabex
 			UpdateItemStatistics (itemCount, unlockedItemCount, itemUpgradeCount, doneUpgradeCount);
 		}
 
-		void MakeItemList(List<ItemModel> itemList, Transform container, bool emptyContianer){
-			if (emptyContianer) {
+		void MakeItemList(List<ItemModel> itemList, Transform container, bool emptyContainer){
+			if (emptyContainer) {
 				DestroyChildGameObject (container);
 			}
 
 			// Slots appear in ascending order value, and items with equal order keep their list
 			// order because OrderBy is stable.
-			ItemModel[] itemListO = itemList.OrderBy(a => a.order).ToArray();
-			for (var i = 0; i < itemListO.Length; i++) {
+			ItemModel[] orderedList = itemList.OrderBy(a => a.order).ToArray();
+			for (var i = 0; i < orderedList.Length; i++) {
 				// Items with no material list or with a negative order get no slot and are left
 				// out of every count.
-				if (itemListO [i].material != null && itemListO [i].order >= 0) {
+				if (orderedList [i].material != null && orderedList [i].order >= 0) {
 
 					Transform upgradeSlot = Instantiate (upgradeSlotPrefab, Vector3.zero, Quaternion.identity);
 					upgradeSlot.SetParent (container);
@@ -185,23 +185,23 @@ namespace Zentabex
 
 					// The SetSlotFocus calls come before upgradeSlotScript.Init, so the focus is
 					// set on a slot that is not yet initialised with its item.
-					if (lastSelectItemId != null && ! lastSelectItemId.Equals (string.Empty) && itemListO [i].itemId.Equals (lastSelectItemId)) {
+					if (lastSelectItemId != null && ! lastSelectItemId.Equals (string.Empty) && orderedList [i].itemId.Equals (lastSelectItemId)) {
 						selectedUpgradeSlot = upgradeSlotScript;
 						selectedUpgradeSlot.SetSlotFocus (true);
 					} else if (selectedUpgradeSlot == null) {
 						selectedUpgradeSlot = upgradeSlotScript;
 						selectedUpgradeSlot.SetSlotFocus (true);
 					}
-					upgradeSlotScript.Init (this, itemListO [i]);
+					upgradeSlotScript.Init (this, orderedList [i]);
 
 					itemCount++;
-					if (RepositoryManager.Instance.GetPlayerItemFound (itemListO [i].itemId)) {
+					if (RepositoryManager.Instance.GetPlayerItemFound (orderedList [i].itemId)) {
 						unlockedItemCount++;
 					}
 					// Each item adds maxLevel - 1 possible upgrades and level - 1 done ones. An
 					// item with maxLevel 5 at level 3 adds 4 and 2.
-					itemUpgradeCount += itemListO [i].maxLevel - 1;
-					doneUpgradeCount += RepositoryManager.Instance.GetPlayerItemLevel (itemListO [i].itemId) - 1;
+					itemUpgradeCount += orderedList [i].maxLevel - 1;
+					doneUpgradeCount += RepositoryManager.Instance.GetPlayerItemLevel (orderedList [i].itemId) - 1;
 				}
 			}
 		}
@@ -321,88 +321,88 @@ namespace Zentabex
 
 			infoImage.sprite = SpriteManager.Instance.GetSprite (itemData.itemImage);
 
-			string localizeFormat = string.Empty;
+			string desc = string.Empty;
 		
 			if (itemData.itemDesc != null && !itemData.itemDesc.Equals(string.Empty)) {
-				localizeFormat += itemData.itemDesc + "\n";
+				desc += itemData.itemDesc + "\n";
 			}
 
 			if (itemData.itemType == ItemType.weapon) {
 				WeaponModel modelData = (WeaponModel)itemData;
-				localizeFormat += LanguageManager.Instance.GetTranslate ("ui_attack") +" <color=#fff>" + modelData.stats.attack.ToString () + "</color>";
+				desc += LanguageManager.Instance.GetTranslate ("ui_attack") +" <color=#fff>" + modelData.stats.attack.ToString () + "</color>";
 				if (isNextLevel) {
-					localizeFormat += " -> <color=#B200FF>" + nextItemStats.attack.ToString () + "</color>";
+					desc += " -> <color=#B200FF>" + nextItemStats.attack.ToString () + "</color>";
 				}
-				localizeFormat += "\n";
+				desc += "\n";
 				// Attack speed is shown as a translated word built from its lowercased enum name,
 				// and the arrow only appears when the next level changes it.
-				localizeFormat += LanguageManager.Instance.GetTranslate ("ui_" + modelData.stats.attackSpeed.ToString().ToLower ());
+				desc += LanguageManager.Instance.GetTranslate ("ui_" + modelData.stats.attackSpeed.ToString().ToLower ());
 				if (isNextLevel && currentItemStats.attackSpeed != nextItemStats.attackSpeed) {
-					localizeFormat += " -> <color=#B200FF>" + LanguageManager.Instance.GetTranslate ("ui_" + nextItemStats.attackSpeed.ToString().ToLower ()) + "</color>";
+					desc += " -> <color=#B200FF>" + LanguageManager.Instance.GetTranslate ("ui_" + nextItemStats.attackSpeed.ToString().ToLower ()) + "</color>";
 				}
-				localizeFormat += "\n";
+				desc += "\n";
 
 				if (modelData.isKnockBack) {
-					localizeFormat += LanguageManager.Instance.GetTranslate ("ui_knockback") + "\n";
+					desc += LanguageManager.Instance.GetTranslate ("ui_knockback") + "\n";
 				}
 			} else if (itemData.itemType == ItemType.tool) {
 				ToolModel modelData = (ToolModel)itemData;
-				localizeFormat += LanguageManager.Instance.GetTranslate ("ui_efficiency") +" <color=#fff>" + modelData.stats.efficiency.ToString () + "</color>";
+				desc += LanguageManager.Instance.GetTranslate ("ui_efficiency") +" <color=#fff>" + modelData.stats.efficiency.ToString () + "</color>";
 				if (isNextLevel) {
-					localizeFormat += " -> <color=#B200FF>" + nextItemStats.efficiency.ToString () + "</color>";
+					desc += " -> <color=#B200FF>" + nextItemStats.efficiency.ToString () + "</color>";
 				}
-				localizeFormat += "\n";
+				desc += "\n";
 
 			} else if (itemData.itemType == ItemType.armor) {
 				ArmorModel modelData = (ArmorModel)itemData;
-				localizeFormat += LanguageManager.Instance.GetTranslate ("ui_defense") +" <color=#fff>" + modelData.stats.defense.ToString () + "</color>";
+				desc += LanguageManager.Instance.GetTranslate ("ui_defense") +" <color=#fff>" + modelData.stats.defense.ToString () + "</color>";
 				if (isNextLevel) {
-					localizeFormat += " -> <color=#B200FF>" + nextItemStats.defense.ToString () + "</color>";
+					desc += " -> <color=#B200FF>" + nextItemStats.defense.ToString () + "</color>";
 				}
-				localizeFormat += "\n";
+				desc += "\n";
 				// The HP line appears if the item already has HP or the next level changes it. For
 				// an item with no next level, nextItemStats is null and only the first test
 				// applies.
 				if (modelData.stats.hp > 0 || (nextItemStats != null && currentItemStats.hp != nextItemStats.hp)) {
-					localizeFormat += LanguageManager.Instance.GetTranslate ("ui_hp") +" <color=#fff>" + currentItemStats.hp.ToString () + "</color>";
+					desc += LanguageManager.Instance.GetTranslate ("ui_hp") +" <color=#fff>" + currentItemStats.hp.ToString () + "</color>";
 					if (isNextLevel && currentItemStats.hp != nextItemStats.hp) {
-						localizeFormat += " -> <color=#B200FF>" + nextItemStats.hp.ToString () + "</color>";
+						desc += " -> <color=#B200FF>" + nextItemStats.hp.ToString () + "</color>";
 					}
-					localizeFormat += "\n";
+					desc += "\n";
 				}
 
 			} else if (itemData.itemType == ItemType.shield) {
 				ShieldModel modelData = (ShieldModel)itemData;
-				localizeFormat += LanguageManager.Instance.GetTranslate ("ui_defense") +" <color=#fff>" + modelData.stats.defense.ToString () + "</color>";
+				desc += LanguageManager.Instance.GetTranslate ("ui_defense") +" <color=#fff>" + modelData.stats.defense.ToString () + "</color>";
 				if (isNextLevel) {
-					localizeFormat += " -> <color=#B200FF>" + nextItemStats.defense.ToString () + "</color>";
+					desc += " -> <color=#B200FF>" + nextItemStats.defense.ToString () + "</color>";
 				}
-				localizeFormat += "\n";
+				desc += "\n";
 				if (modelData.stats.hp > 0 || (nextItemStats != null && currentItemStats.hp != nextItemStats.hp)) {
-					localizeFormat += LanguageManager.Instance.GetTranslate ("ui_hp") +" <color=#fff>" + currentItemStats.hp.ToString () + "</color>";
+					desc += LanguageManager.Instance.GetTranslate ("ui_hp") +" <color=#fff>" + currentItemStats.hp.ToString () + "</color>";
 					if (isNextLevel && currentItemStats.hp != nextItemStats.hp) {
-						localizeFormat += " -> <color=#B200FF>" + nextItemStats.hp.ToString () + "</color>";
+						desc += " -> <color=#B200FF>" + nextItemStats.hp.ToString () + "</color>";
 					}
-					localizeFormat += "\n";
+					desc += "\n";
 				}
 				// Shield attack is shown only when above zero and never with a next-level value.
 				if (modelData.stats.attack > 0) {
-					localizeFormat += LanguageManager.Instance.GetTranslate ("ui_attack") +" <color=#fff>" + modelData.stats.attack.ToString () + "</color>" + "\n"; 
+					desc += LanguageManager.Instance.GetTranslate ("ui_attack") +" <color=#fff>" + modelData.stats.attack.ToString () + "</color>" + "\n"; 
 				}
 
 			} else if (itemData.itemType == ItemType.helmet) {
 				HelmetModel modelData = (HelmetModel)itemData;
-				localizeFormat += LanguageManager.Instance.GetTranslate ("ui_defense") +" <color=#fff>" + modelData.stats.defense.ToString () + "</color>";
+				desc += LanguageManager.Instance.GetTranslate ("ui_defense") +" <color=#fff>" + modelData.stats.defense.ToString () + "</color>";
 				if (isNextLevel) {
-					localizeFormat += " -> <color=#B200FF>" + nextItemStats.defense.ToString () + "</color>";
+					desc += " -> <color=#B200FF>" + nextItemStats.defense.ToString () + "</color>";
 				}
-				localizeFormat += "\n";
+				desc += "\n";
 				if (modelData.stats.hp > 0 || (nextItemStats != null && currentItemStats.hp != nextItemStats.hp)) {
-					localizeFormat += LanguageManager.Instance.GetTranslate ("ui_hp") +" <color=#fff>" + currentItemStats.hp.ToString () + "</color>";
+					desc += LanguageManager.Instance.GetTranslate ("ui_hp") +" <color=#fff>" + currentItemStats.hp.ToString () + "</color>";
 					if (isNextLevel && currentItemStats.hp != nextItemStats.hp) {
-						localizeFormat += " -> <color=#B200FF>" + nextItemStats.hp.ToString () + "</color>";
+						desc += " -> <color=#B200FF>" + nextItemStats.hp.ToString () + "</color>";
 					}
-					localizeFormat += "\n";
+					desc += "\n";
 				}
 		
 			}
@@ -411,13 +411,13 @@ namespace Zentabex
 			// comes from the stats cached on the model rather than from currentItemStats.
 			if (itemData.itemType == ItemType.weapon || itemData.itemType == ItemType.tool || itemData.itemType == ItemType.armor || itemData.itemType == ItemType.shield || itemData.itemType == ItemType.helmet) {
 				infoLevelText.text = string.Format ("等级 {0}/{1}", RepositoryManager.Instance.GetPlayerItemLevel (itemData.itemId), itemData.maxLevel);
-				localizeFormat += LanguageManager.Instance.GetTranslate ("ui_durability")+" " + itemData.stats.durability.ToString ();
+				desc += LanguageManager.Instance.GetTranslate ("ui_durability")+" " + itemData.stats.durability.ToString ();
 				if (isNextLevel) {
-					localizeFormat += " -> <color=#B200FF>"  + nextItemStats.durability.ToString ()+ "</color>";
+					desc += " -> <color=#B200FF>"  + nextItemStats.durability.ToString ()+ "</color>";
 				}
-				localizeFormat += "\n";
+				desc += "\n";
 			}
-			infoDesc.text = localizeFormat;
+			infoDesc.text = desc;
 		}
 
 		public void UpdateMaterialPanel(ItemModel itemData) {
