@@ -155,7 +155,7 @@ public class MainManager : MonoBehaviour
         Invoke("LoadPlayScene", 1.05f);
     }
 
-    public void AfterWhatchVideo()
+    public void AfterWatchVideo()
     {
         isAdWatched = false;
         GetRandomStartItem(5, true);

@@ -50,7 +50,7 @@ public class PlayManager : MonoBehaviour
 	void Awake()
     {
         //
-        // On Object Sleep ( You can not get component before awake excuted )
+        // On Object Sleep ( You can not get component before awake executed )
         //
         _mm = this.GetComponent<MapManager>();
         _op = this.GetComponent<ObjectPool>();

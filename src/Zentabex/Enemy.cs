@@ -544,7 +544,7 @@ namespace Zentabex
             }
         }
 
-        public void MoveEnemy(MapNode beforeMapNode, MapNode afterMapNode, bool isKnockBack = false, bool excuteCallback = false)
+        public void MoveEnemy(MapNode beforeMapNode, MapNode afterMapNode, bool isKnockBack = false, bool executeCallback = false)
         {
             if(!isKnockBack)
             {
@@ -552,7 +552,7 @@ namespace Zentabex
                 animator.SetTrigger("move");
             }
 
-            MoveCharacter(afterMapNode.x, afterMapNode.y, false, isKnockBack, excuteCallback);
+            MoveCharacter(afterMapNode.x, afterMapNode.y, false, isKnockBack, executeCallback);
         }
 
         public override void OnCharacterMoveCompleteAlways()

@@ -61,7 +61,7 @@ namespace Zentabex{
 		bool isComboing = false;
 		int comboCount = 0;
 		[Header("Combo")]
-	    float decisonStep = 3.0f;
+	    float decisionStep = 3.0f;
 		void Update(){
 			// realtimeSinceStartup ignores Time.timeScale, so the window keeps running while the
 			// game is slowed or paused.
@@ -105,7 +105,7 @@ namespace Zentabex{
 				isCombo = true;
 				isComboing = true;
 				comboCount++;
-				decisionTime = Time.realtimeSinceStartup + decisonStep;
+				decisionTime = Time.realtimeSinceStartup + decisionStep;
 				pm.AddScore(1, ScoreType.kill);
 			}
 		}

@@ -22,7 +22,7 @@ namespace Zentabex
             });
         }
 
-        public void SetLanguagetButtonBorder(bool value)
+        public void SetLanguageButtonBorder(bool value)
         {
             borderImage.enabled = value;
         }

@@ -37,13 +37,13 @@ namespace Zentabex
             dead = true;
         }
 
-        public void RotateBody(Direction _direction, float duration, bool hasDirection, bool excuteCallback = false)
+        public void RotateBody(Direction _direction, float duration, bool hasDirection, bool executeCallback = false)
         {
             direction = _direction;
-            StartCoroutine(RotateBodyCo(duration, hasDirection, excuteCallback));
+            StartCoroutine(RotateBodyCo(duration, hasDirection, executeCallback));
         }
 
-        private IEnumerator RotateBodyCo(float duration, bool hasDirection, bool excuteCallback)
+        private IEnumerator RotateBodyCo(float duration, bool hasDirection, bool executeCallback)
         {
             isCharacterRotating = true;
 
@@ -63,19 +63,19 @@ namespace Zentabex
 
             isCharacterRotating = false;
 
-            if (excuteCallback)
+            if (executeCallback)
             {
                 OnCharacterRotateComplete();
             }
         }
 
-        public void MoveCharacter(int x, int y, bool force, bool isKnockBack, bool excuteCallback)
+        public void MoveCharacter(int x, int y, bool force, bool isKnockBack, bool executeCallback)
         {
             mapNode = new MapNode(x, y);
-            StartCoroutine(MoveCharacterCo(pm.mm.GetPositionFromMapNode(mapNode), excuteCallback));
+            StartCoroutine(MoveCharacterCo(pm.mm.GetPositionFromMapNode(mapNode), executeCallback));
         }
 
-        private IEnumerator MoveCharacterCo(Vector3 targetPosition, bool excuteCallback)
+        private IEnumerator MoveCharacterCo(Vector3 targetPosition, bool executeCallback)
         {
             isCharacterMoving = true;
 
@@ -93,7 +93,7 @@ namespace Zentabex
 
             OnCharacterMoveCompleteAlways();
 
-            if (excuteCallback)
+            if (executeCallback)
             {
                 OnCharacterMoveComplete();
             }

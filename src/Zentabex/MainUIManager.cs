@@ -201,7 +201,7 @@ public class MainUIManager : MonoBehaviour {
 			if(!mam.isAdWatched){
 				mam.StartGame (true);
 			} else {
-				mam.AfterWhatchVideo();
+				mam.AfterWatchVideo();
 			}
 			
 		});
@@ -413,7 +413,7 @@ public class MainUIManager : MonoBehaviour {
 		
 		LanguageType currentLanguageType = LanguageManager.Instance.GetLanguageTypeFromPref ();
 		for(int i = 0; i < langButtons.Length; i++) {
-			langButtons[i].SetLanguagetButtonBorder(langButtons[i].languageType == currentLanguageType);
+			langButtons[i].SetLanguageButtonBorder(langButtons[i].languageType == currentLanguageType);
 		}
 	}
 	

@@ -108,14 +108,14 @@ namespace Zentabex
 		{
 			if (npcType == NPCType.BlackSmith) {
 				bool hasEquipment = false;
-				float repairDurablity = 0;
+				float repairDurability = 0;
 
 				for (int i = 0; i < pm.prm.equipmentSlots.Count; i++) {
 					
 					if (pm.prm.equipmentSlots [i].itemType != ItemType.none &&
 						pm.prm.equipmentSlots [i].durability < pm.prm.equipmentSlots [i].itemData.stats.durability) {
 						
-						repairDurablity += (10 - (10 * ((float)pm.prm.equipmentSlots [i].durability / pm.prm.equipmentSlots [i].itemData.stats.durability)));
+						repairDurability += (10 - (10 * ((float)pm.prm.equipmentSlots [i].durability / pm.prm.equipmentSlots [i].itemData.stats.durability)));
 						hasEquipment = true;
 					}
 				}
@@ -126,7 +126,7 @@ namespace Zentabex
 					return;
 				}
 
-				int cost = (int)repairDurablity;
+				int cost = (int)repairDurability;
 
 				if (cost == 0) {
 					cost = 1;

@@ -98,7 +98,7 @@ namespace Zentabex
 			yield return StartCoroutine (CopyDB2 ("doonadb.db", true));
 			yield return StartCoroutine (CopyDB2 ("playerdb.db", false));
 			yield return StartCoroutine (CopyQueryPatchToPlayerDBCo ());
-			yield return StartCoroutine (ExcuteQueryPatchFromPlayerDBCo ());
+			yield return StartCoroutine (ExecuteQueryPatchFromPlayerDBCo ());
 		}
 		
 		#endregion
@@ -212,9 +212,9 @@ namespace Zentabex
 		}
 		
 		/// <summary>
-		/// Does the same work as ExcuteQueryPatchFromPlayerDBCo, but synchronously.
+		/// Does the same work as ExecuteQueryPatchFromPlayerDBCo, but synchronously.
 		/// </summary>
-		private void ExcuteQueryPatchFromPlayerDB() {
+		private void ExecuteQueryPatchFromPlayerDB() {
 			
 			Debug.Log ("SQLiteManager.ExcuteQueryPatchFromPlayerDB()");
 			
@@ -233,7 +233,7 @@ namespace Zentabex
 			}
 			qry.Release ();
 			
-			//exercute patch query
+			//execute patch query
 			for(int i=0; i<list.Count; i++) {
 				int patchId = list[i].patchId;
 				string query = list[i].query;
@@ -251,7 +251,7 @@ namespace Zentabex
 			playerdb.Close();
 		}
 		
-		private IEnumerator ExcuteQueryPatchFromPlayerDBCo() {
+		private IEnumerator ExecuteQueryPatchFromPlayerDBCo() {
 			
 			Debug.Log ("SQLiteManager.ExcuteQueryPatchFromPlayerDB()");
 			
@@ -270,7 +270,7 @@ namespace Zentabex
 			}
 			qry.Release ();
 			
-			//exercute patch query
+			//execute patch query
 			for(int i=0; i<list.Count; i++) {
 				int patchId = list[i].patchId;
 				string query = list[i].query;

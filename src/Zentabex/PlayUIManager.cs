@@ -907,7 +907,7 @@ namespace Zentabex
         {
             pm.isAdRunning = true;
             xiangjiaoad.showvideo();
-            ContinuGameCallBack(ShowResult.Finished);
+            ContinueGameCallBack(ShowResult.Finished);
         }
 
         public void ContinueGameWithCoin()
@@ -923,7 +923,7 @@ namespace Zentabex
             PrepareContinueGame();
         }
 
-        private void ContinuGameCallBack(ShowResult result)
+        private void ContinueGameCallBack(ShowResult result)
         {
             switch (result)
             {

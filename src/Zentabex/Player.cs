@@ -616,12 +616,12 @@ namespace Zentabex
 
         }
 
-        public void MovePlayer(MapNode beforeMapNode, MapNode afterMapNode, bool force, bool excuteCallback)
+        public void MovePlayer(MapNode beforeMapNode, MapNode afterMapNode, bool force, bool executeCallback)
         {
             pm.prm.SetAttackGridActive(false);
 
             SetAnimatorTrigger("move", true);
-            MoveCharacter(afterMapNode.x, afterMapNode.y, force, false, excuteCallback);
+            MoveCharacter(afterMapNode.x, afterMapNode.y, force, false, executeCallback);
             CheckItemGet(afterMapNode.x, afterMapNode.y);
 
             int _currentStageNumber = GameManager.Instance.currentStageNumber;

@@ -309,7 +309,7 @@ namespace Zentabex
 		}
 
 
-		public int GetFirstAvalableSlotIndex(ItemType itemType, string itemId)
+		public int GetFirstAvailableSlotIndex(ItemType itemType, string itemId)
 		{
 			if (itemType == ItemType.weapon)
 			{
@@ -512,7 +512,7 @@ namespace Zentabex
 				currentSlots[slotIndex].itemData = new ItemModel(ItemType.none, "", "", "", 0, 0);
 				currentSlots[slotIndex].isLocked = false;
 
-				currentSlotScripts[slotIndex].DisableItemComponets();
+				currentSlotScripts[slotIndex].DisableItemComponents();
 
 				pm.pum.SetInfoPanelActive(false);
 
@@ -640,7 +640,7 @@ namespace Zentabex
 			equipmentSlots[slotIndex].quantity = 0;
 			equipmentSlots[slotIndex].itemData = new ItemModel(ItemType.none, "", "", "", 0, 0);
 
-			pm.pum.equipSlots[slotIndex].DisableItemComponets();
+			pm.pum.equipSlots[slotIndex].DisableItemComponents();
 
 			player.health = Mathf.Clamp(player.health, 0, player.buffedHp);
 			pm.pum.UpdateHealthUI();
@@ -821,7 +821,7 @@ namespace Zentabex
 					materialSlots[materialSlotIndex].durability = 0;
 					materialSlots[materialSlotIndex].quantity = 0;
 					materialSlots[materialSlotIndex].itemData = new ItemModel(ItemType.none, "", "", "", 0, 0);
-					pm.pum.materialSlots[materialSlotIndex].DisableItemComponets();
+					pm.pum.materialSlots[materialSlotIndex].DisableItemComponents();
 				}
 				pm.pum.materialSlots[materialSlotIndex].UpdateQuantityText(materialSlots[materialSlotIndex]);
 			}
@@ -834,7 +834,7 @@ namespace Zentabex
 
 			if (itemData.itemType == ItemType.weapon || itemData.itemType == ItemType.tool || itemData.itemType == ItemType.armor || itemData.itemType == ItemType.shield || itemData.itemType == ItemType.helmet)
 			{
-				int slotIndex = GetFirstAvalableSlotIndex(itemData.itemType, itemData.itemId);
+				int slotIndex = GetFirstAvailableSlotIndex(itemData.itemType, itemData.itemId);
 				if (slotIndex >= 0)
 				{
 					if (!RepositoryManager.Instance.GetPlayerItemFound(itemData.itemId))
@@ -891,7 +891,7 @@ namespace Zentabex
 				}
 				else if (itemData.itemType == ItemType.potion)
 				{
-					int slotIndex = GetFirstAvalableSlotIndex(itemData.itemType, itemData.itemId);
+					int slotIndex = GetFirstAvailableSlotIndex(itemData.itemType, itemData.itemId);
 					if (slotIndex >= 0)
 					{
 						AddItemToSlot(slotIndex, itemData.itemType, itemData.itemId, durability, quantity);
@@ -901,7 +901,7 @@ namespace Zentabex
 				}
 				else if (itemData.itemType == ItemType.bomb)
 				{
-					int slotIndex = GetFirstAvalableSlotIndex(itemData.itemType, itemData.itemId);
+					int slotIndex = GetFirstAvailableSlotIndex(itemData.itemType, itemData.itemId);
 					if (slotIndex >= 0)
 					{
 						AddItemToSlot(slotIndex, itemData.itemType, itemData.itemId, durability, quantity);
@@ -911,7 +911,7 @@ namespace Zentabex
 				}
 				else if (itemData.itemType == ItemType.material || itemData.itemType == ItemType.scroll)
 				{
-					int slotIndex = GetFirstAvalableSlotIndex(itemData.itemType, itemData.itemId);
+					int slotIndex = GetFirstAvailableSlotIndex(itemData.itemType, itemData.itemId);
 
 					if (slotIndex >= 0)
 					{

@@ -102,7 +102,7 @@ namespace Zentabex
 			quantityText.text = slot.quantity.ToString ();
 		}
 
-		public void DisableItemComponets ()
+		public void DisableItemComponents ()
 		{
 			itemImage.sprite = null;
 			itemImage.enabled = false;

@@ -28,7 +28,7 @@ namespace Zentabex
         public Animator animator;
 
         public ParticleSystem deathEffect;
-        private bool isRemoveObjectPrecessed;
+        private bool isRemoveObjectProcessed;
         private Direction lastDamageDirection;
 
         private void Awake()
@@ -43,11 +43,11 @@ namespace Zentabex
 
         private void LateUpdate()
         {
-            if (dead && isRemoveObjectPrecessed == false)
+            if (dead && isRemoveObjectProcessed == false)
             {
                 //removeObject
 
-                isRemoveObjectPrecessed = true;
+                isRemoveObjectProcessed = true;
                 pm.om.RemoveObjectInDic(mapNode, gameObject.GetInstanceID());
 
                 //graph data
