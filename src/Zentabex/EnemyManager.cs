@@ -224,7 +224,7 @@ namespace Zentabex{
 		/// becomes 7.
 		/// </summary>
 		public void AttackOnGrids(List<MapNode> attackRange, bool isIncludePlayer, int damage, Direction direction, bool isKnockBack, string from){
-			//5.2 critical(10%)
+			//critical(10%)
 			bool isCritical = false;
 			if(from.Equals("Player")){
 				isCritical = UnityEngine.Random.Range(0, 100) < 10;
@@ -265,7 +265,7 @@ namespace Zentabex{
 		/// from origin.
 		/// </summary>
 		public void AttackOnGrids(List<MapNode> attackRange, bool isIncludePlayer, int damage, MapNode origin, bool isKnockBack, string from){
-			//5.2 critical(10%)
+			//critical(10%)
 			bool isCritical = false;
 			if(from.Equals("Player")){
 				isCritical = UnityEngine.Random.Range(0, 100) < 10;
