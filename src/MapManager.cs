@@ -235,18 +235,18 @@ public class MapManager : MonoBehaviour
 		{
 			if (currentStageData.stageType == StageType.adventure)
 			{
-				AddGoldItemToObjectsData(currentStageData, seed);
-				AddBoxToObjectData(currentStageData, seed);
+				AddGoldItemToObjectsData(currentStageData);
+				AddBoxToObjectData(currentStageData);
 			}
 
-			AddEnemyToObjectsData(currentStageData, seed);
-			AddShrineToObjectsData(currentStageData, seed);
+			AddEnemyToObjectsData(currentStageData);
+			AddShrineToObjectsData(currentStageData);
 			
-			AddItemToObjectsData(currentStageData, seed, "mushroom", 1, 2);
+			AddItemToObjectsData(currentStageData, "mushroom", 1, 2);
 
 			if (currentStageData.stageType == StageType.boss)
 			{
-				AddItemToObjectsData(currentStageData, seed, "gem", 1, 1);
+				AddItemToObjectsData(currentStageData, "gem", 1, 1);
 			}
 		}
 	}
@@ -255,8 +255,7 @@ public class MapManager : MonoBehaviour
 	/// Adds the gold item to objects data.
 	/// </summary>
 	/// <param name="stageData">Current stage data.</param>
-	/// <param name="seed">Seed.</param>
-	private void AddGoldItemToObjectsData(StageModel stageData, string seed)
+	private void AddGoldItemToObjectsData(StageModel stageData)
 	{
 		var sectorCount = (stageData.mapHeight + Map.sectorHeight * 2) / Map.sectorHeight;
 		for (int i = 0; i < sectorCount; ++i)
@@ -298,8 +297,7 @@ public class MapManager : MonoBehaviour
 	/// Adds the item to objects data.
 	/// </summary>
 	/// <param name="stageData">Current stage data.</param>
-	/// <param name="seed">Seed.</param>
-	private void AddItemToObjectsData(StageModel stageData, string seed, string objectId, int minNumber, int maxNumber)
+	private void AddItemToObjectsData(StageModel stageData, string objectId, int minNumber, int maxNumber)
 	{
 		var sectorCount = (stageData.mapHeight + Map.sectorHeight * 2) / Map.sectorHeight;
 		for (int i = 0; i < sectorCount; ++i)
@@ -342,8 +340,7 @@ public class MapManager : MonoBehaviour
 	/// Adds the box to object data.
 	/// </summary>
 	/// <param name="stageData">Current stage data.</param>
-	/// <param name="seed">Seed.</param>
-	private void AddBoxToObjectData(StageModel stageData, string seed)
+	private void AddBoxToObjectData(StageModel stageData)
 	{
 		var sectorCount = (stageData.mapHeight + Map.sectorHeight * 2) / Map.sectorHeight;
 		for (int i = 0; i < sectorCount; ++i)
@@ -386,8 +383,7 @@ public class MapManager : MonoBehaviour
 	/// Adds the enemy to objects data.
 	/// </summary>
 	/// <param name="stageData">Current stage data.</param>
-	/// <param name="seed">Seed.</param>
-	private void AddEnemyToObjectsData(StageModel stageData, string seed)
+	private void AddEnemyToObjectsData(StageModel stageData)
 	{
 		map.SetObjectData(new MapNode(4, 9), MapObjectType.enemy);
 		ObjectProperty objData = new ObjectProperty();
@@ -439,8 +435,7 @@ public class MapManager : MonoBehaviour
 	/// Adds the shrine to objects data.
 	/// </summary>
 	/// <param name="stageData">Current stage data.</param>
-	/// <param name="seed">Seed.</param>
-	private void AddShrineToObjectsData(StageModel stageData, string seed)
+	private void AddShrineToObjectsData(StageModel stageData)
 	{
 		var attemptCount = 0;
 		var adventureShrineCount = 3;
