@@ -400,8 +400,8 @@ public class PlayManager : MonoBehaviour
 	public void ClearGame()
     {
         Debug.Log("PM.ClearGame()");
-        int difficulty = (int)GameManager.Instance.GetGameDifficulty();
-        if (difficulty == (int)GameDifficulty.normal)
+        GameDifficulty difficulty = GameManager.Instance.GetGameDifficulty();
+        if (difficulty == GameDifficulty.normal)
         {
             GPGSManager.Instance.Achievement("ACHIEVEMENT_ID_CLEAR_DIFFICULTY_1", 100.0f);
             if (RepositoryManager.Instance.GetStageHistory(1) < (int)GameDifficulty.nightmare)
@@ -409,7 +409,7 @@ public class PlayManager : MonoBehaviour
                 RepositoryManager.Instance.SetStageHistory(1, (int)GameDifficulty.nightmare);
             }
         }
-        else if(difficulty == (int)GameDifficulty.nightmare)
+        else if(difficulty == GameDifficulty.nightmare)
         {
             GPGSManager.Instance.Achievement("ACHIEVEMENT_ID_CLEAR_DIFFICULTY_2", 100.0f);
             if (RepositoryManager.Instance.GetStageHistory(1) < (int)GameDifficulty.hell)
@@ -417,7 +417,7 @@ public class PlayManager : MonoBehaviour
                 RepositoryManager.Instance.SetStageHistory(1, (int)GameDifficulty.hell);
             }
         }
-        else if (difficulty == (int)GameDifficulty.hell)
+        else if (difficulty == GameDifficulty.hell)
         {
             GPGSManager.Instance.Achievement("ACHIEVEMENT_ID_CLEAR_DIFFICULTY_3", 100.0f);
         }

@@ -33,16 +33,16 @@ namespace Zentabex
         {
             mam = GameObject.FindGameObjectWithTag("MainManager").GetComponent<MainManager>();
 
-            int gameDifficulty = (int)GameManager.Instance.GetGameDifficulty();
-            if (gameDifficulty == (int)GameDifficulty.normal)
+            GameDifficulty gameDifficulty = GameManager.Instance.GetGameDifficulty();
+            if (gameDifficulty == GameDifficulty.normal)
             {
                 ProcessGameDifficultyButton(GameDifficulty.normal);
             }
-            else if (gameDifficulty == (int)GameDifficulty.nightmare)
+            else if (gameDifficulty == GameDifficulty.nightmare)
             {
                 ProcessGameDifficultyButton(GameDifficulty.nightmare);
             }
-            else if (gameDifficulty == (int)GameDifficulty.hell)
+            else if (gameDifficulty == GameDifficulty.hell)
             {
                 ProcessGameDifficultyButton(GameDifficulty.hell);
             }
